@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace game
+{
+    [CreateAssetMenu(fileName = "MusicTrackItem", menuName = "MusicTrackItem", order = 57)]
+    public class MusicTrackItem : ScriptableObject
+    {
+        [SerializeField] public AudioClip MusicTrack;
+        [SerializeField] public string Filename;
+    }
+}

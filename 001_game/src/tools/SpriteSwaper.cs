@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace tools
+{
+    /// <summary>
+    /// Has no members in this file.
+    /// </summary>
+    public class SpriteSwaper : MonoBehaviour
+    {
+    }
+}
