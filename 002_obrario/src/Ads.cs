@@ -7,6 +7,7 @@ namespace obrario
     {
         Dismissed = 0,
         CompletedWithReward = 1,
+        State_RW_USER_REWARDED = CompletedWithReward,
     }
 
     public enum AdResult
@@ -20,5 +21,15 @@ namespace obrario
         CapReached = 6,
         AdPlacementUnavailable = 7,
         UnknownError = 8,
+        Success = AdPresented,
+        Unavailable = NoFill,
+        EventFrequency = CapReached,
+        NoInternet = NetWorkError,
+        /// <summary>
+        /// The game's own routing values, never returned by native code: Fallback shows a notice,
+        /// NoConfig grants a rewarded video's reward with no ad.
+        /// </summary>
+        Fallback = 9,
+        NoConfig = 10,
     }
 }

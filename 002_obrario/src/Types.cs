@@ -18,7 +18,9 @@ namespace obrario
         kIdDoesNotExist,
         kFullGameUnlocked,
         kNoAvailableProduct,
-        kAlreadyDisplayed
+        kAlreadyDisplayed,
+        NO_INTERNET_CONNECTION = kTargetNotReachable,
+        NoInternetConnection = kTargetNotReachable,
     }
 
     public enum LevelType
@@ -27,12 +29,21 @@ namespace obrario
         kLevelBonus,
         kLevelChallenge,
         kLevelUnknown,
+        normal = kLevelStory,
+        regular = kLevelStory,
+        universal_bonus = kLevelBonus,
+        bonus = kLevelBonus,
+        carousel = kLevelChallenge,
+        challenge = kLevelChallenge,
     }
 
     public enum LevelMoment
     {
         kLevelBefore,
-        kLevelAfter
+        kLevelAfter,
+        before = kLevelBefore,
+        Start = kLevelBefore,
+        End = kLevelAfter,
     }
 
     public enum LevelDifficulty

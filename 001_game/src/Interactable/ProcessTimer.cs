@@ -9,7 +9,9 @@ namespace Interactable
         IDLE,
         WARMINGUP,
         STEADI,
-        COOLDOWN
+        COOLDOWN,
+        STEADY = STEADI,
+        COOL_DOWN = COOLDOWN
     }
 
     public class ProcessTimer : MonoBehaviour, IObjectComponent

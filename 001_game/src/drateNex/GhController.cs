@@ -515,8 +515,9 @@ namespace drateNex
                 return;
             }
 
-            // On failure the pending reward is cleared first, so a later callback can't grant it.
-            if (result != AdResult.Success)
+            // On failure the pending reward is cleared first, so a later callback can't grant it;
+            // a no fill that may play without fill keeps it for the grant below.
+            if (result != AdResult.Success && !(result == AdResult.Unavailable && AdManager.canPlayWithNoFill()))
             {
                 _finalAction = EmptyAction;
             }

@@ -133,7 +133,7 @@ namespace game
         {
             StartMove(()=>MoveNearTo(clientPlase), target, timeDelay);
         }
-        public void MoveTo(IClientPlace target, Point clientPlase, float timeDelay)
+        public void MoveTo(IClientPlace target, Point clientPlase, float timeDelay = 0)
         {
             StartMove(() => MoveTo(clientPlase), target, timeDelay);
         }

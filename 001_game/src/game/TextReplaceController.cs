@@ -59,7 +59,7 @@ namespace game
             FillDictionary();
             Debug.Log("InstanceText_2");
 
-            SceneManager.sceneLoaded += OnSceneLoaded;
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += OnSceneLoaded;
             Debug.Log("InstanceText_3");
 
             OnSceneLoadedHandler();

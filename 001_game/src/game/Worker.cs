@@ -6,12 +6,16 @@ using UnityEngine;
 namespace game
 {
 	public enum WorkerType {
+		CLICK,
 		HERO,
 		KAZAK,
 		KING,
 		MECH,
 		ROBO,
-		MAGICIAN
+		MAGICIAN,
+		NONE,
+		WAITER,
+		BROTHER
 	}
 
 	public class Worker : People {

@@ -1,0 +1,11 @@
+namespace MiniGame
+{
+    public enum CardState
+    {
+        Open,
+        Close,
+        Opening,
+        Closing,
+        Drop
+    }
+}

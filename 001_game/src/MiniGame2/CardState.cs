@@ -1,0 +1,8 @@
+namespace MiniGame2
+{
+    public enum CardState
+    {
+        Select,
+        No
+    }
+}

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace game
+{
+    public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>
+    {
+    }
+}
