@@ -23,5 +23,6 @@ public class ImageSpriteHolder : MonoBehaviour
         {
             index = Sprites.Length - 1;
         }
+        self.sprite = Sprites[index];
     }
 }

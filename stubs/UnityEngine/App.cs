@@ -125,8 +125,9 @@ namespace UnityEngine
         [ThreadStatic]
         private static bool s_InHandler;
 
-        // The stand-in plays a release build.
-        public static bool isDebugBuild => false;
+        // The stand-in plays a release build; in the editor (GAME_PLATFORM *Editor) it is true, as in Unity.
+        public static bool isDebugBuild => AppSettings.s_Platform == RuntimePlatform.WindowsEditor
+            || AppSettings.s_Platform == RuntimePlatform.OSXEditor || AppSettings.s_Platform == RuntimePlatform.LinuxEditor;
 
         public static void Log(object message) => Write(LogType.Log, Format(message), "");
 

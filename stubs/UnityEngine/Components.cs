@@ -198,7 +198,8 @@ namespace UnityEngine
 
         public void Pause()
         {
-            paused = isPlaying;
+            // Pausing a paused source keeps it paused, so UnPause still resumes it.
+            paused = paused || isPlaying;
             isPlaying = false;
         }
 

@@ -426,7 +426,7 @@ namespace game
             }
             bubble.SetActive(true);
 
-            int level = int.Parse(_button.gameObject.name.Remove(0, 6));
+            int level = int.Parse(_button.gameObject.name.Remove(0, 11));
             // Level numbers above 60 within a hundred are shown shifted down by 60, so level 61
             // reads as 1 with an (A) suffix.
             string text = level % 100 > 60 ? (level - 60).ToString() : (level % 100).ToString();

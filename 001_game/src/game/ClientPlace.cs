@@ -684,8 +684,12 @@ namespace game
                 yield return clientPlace.AwaiteCycle(new List<Sprite>() { LevelController.Instance.PhotoSprite });
 
                 yield return new WaitForSeconds(3);
-                LevelController.Instance.AddBonus("FromPhoto", clientPlace.transform.position + Vector3.up);
-                AwardController.Instance.AddProgress("photo", 1);
+                // Patience left means the photo was taken in time; only then is it rewarded.
+                if (clientPlace.AngryTime > 0)
+                {
+                    LevelController.Instance.AddBonus("FromPhoto", clientPlace.transform.position + Vector3.up);
+                    AwardController.Instance.AddProgress("photo", 1);
+                }
                 clientPlace.OrderPanel.ResetHeartsTimeScales();
                 clientPlace.OrderPanel.SetGoldenHeartsCount(0);
                 clientPlace.AngryTime = savedAngryTime;

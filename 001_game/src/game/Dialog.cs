@@ -118,10 +118,12 @@ namespace game
 			var speaker = dialogInfo.dialogSpeakers[current_string - 1];
 
 			string name = TextReplaceController.GetTextByKey(speaker.GetName()+"_name");
-			// A line of "-" is skipped by recursing to the next line, without showing a replica.
+			// A line of "-" is skipped by recursing to the next line, without showing a replica; the
+			// recursion sets the time scale itself (mended: a last "-" line left the level paused).
 			if (text == "-")
 			{
 				ShowNextString();
+				return;
 			}
 			else
 			{

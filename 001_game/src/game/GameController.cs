@@ -68,6 +68,10 @@ namespace game
             isDebugBuild = Debug.isDebugBuild;
             isMapCheats = isDebugBuild;
             isGamePlayCheats = isDebugBuild;
+            if (isDebugBuild)
+            {
+                new GameObject("ConsoleToGUI").AddComponent<ConsoleToGUI>().Initialize();
+            }
             isCollectorMode = IsTypeActive(BUILDS_TYPE.COLLECTION);
             isDesktopBuild = SystemInfo.deviceType == DeviceType.Desktop;
             isBigUi = SystemInfo.deviceType == DeviceType.Handheld;

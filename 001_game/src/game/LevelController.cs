@@ -268,6 +268,7 @@ namespace game
         }
         public void ShowIncom(string leftText, string mainText, bool isHart, Vector2 pos)
         {
+            Debug.Log("Income " + mainText + " " + leftText);
             IncomeText it = Instantiate(IncomeTextPrefab, MessageHolder);
             it.StartCoroutine(it.Show(TextReplaceController.GetTextByKey(leftText), mainText, isHart, pos));
         }
