@@ -125,9 +125,8 @@ namespace UnityEngine
         [ThreadStatic]
         private static bool s_InHandler;
 
-        // The stand-in plays a release build; in the editor (GAME_PLATFORM *Editor) it is true, as in Unity.
-        public static bool isDebugBuild => AppSettings.s_Platform == RuntimePlatform.WindowsEditor
-            || AppSettings.s_Platform == RuntimePlatform.OSXEditor || AppSettings.s_Platform == RuntimePlatform.LinuxEditor;
+        // The stand-in plays a release build unless a test asks for a development build (Host.DebugBuild).
+        public static bool isDebugBuild => Host.DebugBuild;
 
         public static void Log(object message) => Write(LogType.Log, Format(message), "");
 

@@ -27,6 +27,9 @@ namespace UnityEngine
 
         public static bool QuitRequested { get; private set; }
 
+        // A development build (Debug.isDebugBuild): only tests set it; Reset turns it off.
+        public static bool DebugBuild { get; set; }
+
         public static readonly List<string> OpenedUrls = new List<string>();
 
         static Host() => NewWorld();
@@ -70,6 +73,7 @@ namespace UnityEngine
             s_LoadingScene = false;
             s_QuitPending = false;
             QuitRequested = false;
+            DebugBuild = false;
             OpenedUrls.Clear();
             AppSettings.Load(persistentDataPath);
             SceneManager.ClearHandlers();

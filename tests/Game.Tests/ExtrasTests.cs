@@ -119,7 +119,7 @@ namespace Game.Tests
         [Fact]
         public void J23_DebugBuildStartsConsoleAndCheatsAndTheLogRotates()
         {
-            string data = World.Start(platform: "WindowsEditor");
+            string data = World.Start(debugBuild: true);
             var console = Object.FindObjectOfType<ConsoleToGUI>();
             Debug.Log("a line for the console");
             Assert.EndsWith("\na line for the console", Ex.Get<string>(console, "myLog"));

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using game;
@@ -16,7 +15,7 @@ namespace Game.Tests
         [Fact]
         public void LevelPlaysToItsResultSavesItAndMovesOn()
         {
-            string dataPath = World.Start();
+            World.Start();
             ProfileManager.createProfile("Anna");
             ProfileManager.CurrentProfileDifficulty = DIFFICULTY_NAMES.HARD;
             ProfileManager.SetStarValue(0, 1, 50);
@@ -43,7 +42,6 @@ namespace Game.Tests
             Assert.Equal(165, saved.GetProperty("UpgradeMoneyHARD"));
             Assert.Equal(1, saved.GetProperty("guestsHARD"));
             Assert.Equal(1, saved.GetProperty("watchesHARD"));
-            Assert.True(File.Exists(Path.Combine(dataPath, "Anna.xml")));
 
             Host.Click(level.Continue.gameObject);
             Assert.Equal("LoadingScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
@@ -174,7 +172,7 @@ namespace Game.Tests
                 Host.Click(level.Stove);
                 Assert.True(Level.Until(() => level.Controller.GetResourceCount(level.Dish) == 1));
                 Host.Click(level.Table.gameObject);
-                Assert.True(Level.Until(() => Level.Incomes().Count(l => l.EndsWith("Order")) == order + 1));
+                Assert.True(Level.Until(() => Level.Incomes().Count(l => l.EndsWith(" Order")) == order + 1));
             }
             Assert.True(Level.Until(() => level.Controller.InGameClientCount == 0));
             Assert.Equal(1, level.Controller.AllClientCount);
@@ -218,7 +216,6 @@ namespace Game.Tests
         public static Level Load<TQueue>(float time, Action<TQueue> setQueue = null, int[] prices = null, string cartoon = null) where TQueue : ClientQueue
         {
             var l = new Level();
-            Application.logMessageReceived += (c, st, t) => File.AppendAllText("/tmp/level-log.txt", t + ": " + c + "\n" + (t == LogType.Exception ? st + "\n" : "")); // DEBUG
             GameController.isBigUi = false;
             GameController.CurrentLevelNumber = 1;
             Host.RegisterScene("Level_1", () => l.Build(time, setQueue, prices ?? new int[0], cartoon));

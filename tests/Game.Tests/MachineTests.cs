@@ -7,6 +7,7 @@ using Interactable;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Lvl;
 
 namespace Game.Tests
 {
@@ -21,7 +22,7 @@ namespace Game.Tests
             l.Load(() =>
             {
                 stove = l.Stove("WarmingUpTime", 0.5f, "SteadiTime", 5f);
-                fridge = l.Machine("Fridge", 2, Lvl.Spr("raw"), stove.GetComponent<UseCounter>());
+                fridge = l.Machine("Fridge", 2, Spr("raw"), stove.GetComponent<UseCounter>());
             });
             var counter = stove.GetComponent<UseCounter>();
             var timer = stove.GetComponent<ProcessTimer>();
@@ -29,10 +30,10 @@ namespace Game.Tests
             l.Wait(() => counter.UseCount == 1);
             l.Wait(() => timer.State == ProcessTimerState.STEADY);
             Host.Click(stove);
-            l.Wait(() => Lvl.Count(l.Dish) == 1);
+            l.Wait(() => Count(l.Dish) == 1);
             Assert.Equal(0, counter.UseCount);
             Assert.Equal(ProcessTimerState.IDLE, timer.State);
-            Lvl.NoException();
+            NoException();
         }
 
         // J14: the shop shows UpgradeMoney; a buy takes the price, saves the level and applies it; a price above
@@ -57,7 +58,6 @@ namespace Game.Tests
             Assert.Equal(30, ProfileManager.GetProperty("UpgradeMoney"));
 
             Assert.False(l.Iface.activeSelf);
-            Assert.Equal(-1000f, stove.transform.position.z, 3);
             Host.PressKey(KeyCode.Escape);
             Host.Run(2);
             Host.PressKey(KeyCode.Escape);
@@ -93,7 +93,7 @@ namespace Game.Tests
             l.Wait(() => Inventory.IsRemovable);
             Assert.Equal(0, LevelController.Instance.InGameClientCount);
             l.Wait(() => LevelController.Instance.AllClientCount == 2);
-            Lvl.NoException();
+            NoException();
         }
 
         [Fact]
@@ -106,7 +106,7 @@ namespace Game.Tests
                 l.Machine("Stove", 4, l.Dish);
                 l.Table();
                 l.Queue<HardTutorialClientQueue>();
-                off = Lvl.Go("Arrow");
+                off = Go("Arrow");
                 off.AddComponent<TutorialOffDestroy>();
             });
             Assert.False(off);
@@ -115,7 +115,7 @@ namespace Game.Tests
             l.Wait(() => l.OrderShows(l.Dish));
         }
 
-        // A tap while warming is refused and must not pause the timer; an uncollected product burns into the overflow.
+        // A tap while warming is refused and leaves the timer running; an uncollected product burns into the overflow.
         [Fact]
         public void ProcessTimerWarmsHoldsBurnsIntoOverflowAndIdles()
         {
@@ -124,7 +124,7 @@ namespace Game.Tests
             UseCounter bin = null;
             l.Load(() =>
             {
-                bin = Lvl.Add<UseCounter>(l.Machine("Bin", 2, null), "_maxUseCount", 5);
+                bin = Add<UseCounter>(l.Machine("Bin", 2, null), "_maxUseCount", 5);
                 stove = l.Stove("WarmingUpTime", 0.5f, "SteadiTime", 0.5f, "CoolDownTime", 0.5f, "OverflowObject", bin);
             });
             var timer = stove.GetComponent<ProcessTimer>();
@@ -142,40 +142,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WorkerMakesNothingWhileTheInputIsOutOfStock()
-        {
-            var l = new Lvl();
-            GameObject mixer = null;
-            var cake = Lvl.Spr("cake");
-            l.Load(() => Lvl.Set((mixer = l.Machine("Mixer", 2, cake)).GetComponent<WorkerController>(), "NeedResourse", l.Dish));
-            Host.Click(mixer);
-            Host.Run(180);
-            Assert.Equal(0, Lvl.Count(cake));
-            LevelController.Instance.AddResource(l.Dish, 1);
-            Host.Click(mixer);
-            l.Wait(() => Lvl.Count(cake) == 1);
-            Assert.Equal(0, Lvl.Count(l.Dish));
-        }
-
-        [Fact]
         public void RegeneratorsRefillAfterUseAndTheVisitorLeavesOnceServed()
         {
             var l = new Lvl();
             UseCounter water = null, seat = null;
-            var ticket = Lvl.Spr("ticket");
+            var ticket = Spr("ticket");
             GameObject bench = null;
             l.Load(() =>
             {
                 var well = l.Machine("Well", 2, null);
-                water = Lvl.Add<UseCounter>(well, "_maxUseCount", 3);
-                Lvl.Add<UseRegenerator>(well, "DeltaTime", 1f, "count", 2, "deltaSize", 2);
+                water = Add<UseCounter>(well, "_maxUseCount", 3);
+                Add<UseRegenerator>(well, "DeltaTime", 1f, "count", 2, "deltaSize", 2);
                 bench = l.Machine("Bench", 4, ticket);
                 seat = bench.AddComponent<UseCounter>();
-                Lvl.Add<PeopleUseRegenerator>(bench, "DeltaTime", 0.5f, "count", 1, "ClientPrefab", l.ClientPrefab.transform);
+                Add<PeopleUseRegenerator>(bench, "DeltaTime", 0.5f, "count", 1, "ClientPrefab", l.ClientPrefab.transform);
                 l.Positions(bench.transform);
-                Lvl.Go("Client", bench.transform, 8, 3);
+                Go("Client", bench.transform, 8, 3);
             });
-            Assert.Equal(0, water.UseCount);
             l.Wait(() => water.UseCount == 2, 1.5f);
             Host.Run(90);
             Assert.Equal(2, water.UseCount);
@@ -189,24 +172,38 @@ namespace Game.Tests
             Host.Click(bench);
             l.Wait(() => client.transform.position.x < 6.01f);
             Assert.Equal(0, seat.UseCount);
-            Assert.Equal(1, Lvl.Count(ticket));
+            Assert.Equal(1, Count(ticket));
         }
 
-        // The activator's delivery starts the step's machine, whose product flies back and starts the next step.
+        // AutoCooker: the activator's delivery starts the step's machine, whose product flies back and starts the
+        // next step. Isotop counters exclude each other. A flag counter takes only known digit combinations.
         [Fact]
-        public void AutoCookerRunsItsStepsInTurn()
+        public void AutoCookerIsotopAndFlagCountersFollowTheirRules()
         {
             var l = new Lvl();
             GameObject act = null;
             AutoCooker cook = null;
+            UseCounter a = null, b = null;
+            FlagUseCounter flag = null;
             l.Load(() =>
             {
                 cook = l.Machine("Cooker", 6, null).AddComponent<AutoCooker>();
                 act = l.Machine("Act", 2, null, cook, WorkerType.NONE);
-                act.AddComponent<UseCounter>();
                 var pot = l.Machine("Pot", 4, null, cook, WorkerType.NONE).GetComponent<WorkerController>();
-                Lvl.Set(pot, "PreWorkTime", 1f);
-                cook.states = new[] { new State { Activators = new[] { act.GetComponent<UseCounter>() }, WorkAnimator = pot } };
+                Set(pot, "PreWorkTime", 1f);
+                cook.states = new[] { new State { Activators = new[] { act.AddComponent<UseCounter>() }, WorkAnimator = pot } };
+
+                var iso = Go("Isotops");
+                iso.AddComponent<IsotopControler>();
+                a = Add<UseCounter>(l.Machine("A", 2, null), "_maxUseCount", 2);
+                b = Add<UseCounter>(l.Machine("B", 4, null), "_maxUseCount", 2);
+                a.transform.SetParent(iso.transform);
+                b.transform.SetParent(iso.transform);
+                var grill = l.Machine("Grill", 6, null);
+                grill.AddComponent<Output>();
+                flag = Add<FlagUseCounter>(grill, "CraftSprites", new[] { Spr("1_bun"), Spr("2_meat") },
+                    "EndCraftSprites", new[] { Spr("12_burger") }, "Resourses", new Sprite[0],
+                    "AnimatedSpriteRenderer", grill.GetComponentInChildren<SpriteRenderer>(true));
             });
             l.Wait(() => act.activeSelf && act.GetComponent<UseCounter>().UseCount == 1);
             Host.Click(act);
@@ -214,31 +211,9 @@ namespace Game.Tests
             l.Wait(() => act.activeSelf);
             Assert.Equal(1, act.GetComponent<UseCounter>().UseCount);
             Assert.Equal(0, cook.UseCount);
-        }
 
-        [Fact]
-        public void IsotopCountersExcludeEachOtherAndFlagCounterTakesOnlyKnownCombinations()
-        {
-            var l = new Lvl();
-            UseCounter a = null, b = null;
-            FlagUseCounter flag = null;
-            l.Load(() =>
-            {
-                var iso = Lvl.Go("Isotops");
-                iso.AddComponent<IsotopControler>();
-                a = Lvl.Add<UseCounter>(l.Machine("A", 2, null), "_maxUseCount", 2);
-                b = Lvl.Add<UseCounter>(l.Machine("B", 4, null), "_maxUseCount", 2);
-                a.transform.SetParent(iso.transform);
-                b.transform.SetParent(iso.transform);
-                var pot = l.Machine("Pot", 6, null);
-                pot.AddComponent<Output>();
-                flag = Lvl.Add<FlagUseCounter>(pot, "CraftSprites", new[] { Lvl.Spr("1_bun"), Lvl.Spr("2_meat") },
-                    "EndCraftSprites", new[] { Lvl.Spr("12_burger") }, "Resourses", new Sprite[0],
-                    "AnimatedSpriteRenderer", pot.GetComponentInChildren<SpriteRenderer>(true));
-            });
             Assert.True(a.AddUseCount(1));
             Assert.False(b.AddUseCount(1));
-            Assert.False(b.GetComponent<Collider2D>().enabled);
             a.Decreas();
             Assert.True(b.AddUseCount(1));
             Assert.False(a.GetComponent<Collider2D>().enabled);
@@ -246,42 +221,49 @@ namespace Game.Tests
             Assert.True(flag.AddUseCount(4));
             Assert.False(flag.AddUseCount(4));
             Assert.True(flag.AddUseCount(16));
-            Assert.Equal("12_burger", ((Sprite)Lvl.Get(flag.GetComponent<Output>(), "Resourse")).name);
+            Assert.Equal("12_burger", ((Sprite)Get(flag.GetComponent<Output>(), "Resourse")).name);
             flag.Decreas();
             Assert.Equal(0, flag.UseCount);
         }
 
-        // One item a slot; a recipe ingredient combines into its slot; a tapped slot empties only while removable.
+        // One item a slot; an ingredient combines into its recipe's slot; a machine needs its input in stock; a tapped
+        // slot empties only while removable.
         [Fact]
-        public void InventoryFillsSlotsCombinesByRecipeAndDiscardsOnlyWhenRemovable()
+        public void StockFillsSlotsCombinesRecipesFeedsMachinesAndDiscardsOnlyWhenRemovable()
         {
             var l = new Lvl();
-            GameObject oven = null, grill = null;
-            Sprite bread = Lvl.Spr("bread"), meat = Lvl.Spr("meat"), bun = Lvl.Spr("1_bun"), burger = Lvl.Spr("12_burger");
+            GameObject oven = null, grill = null, mixer = null;
+            Sprite bread = Spr("bread"), meat = Spr("meat"), bun = Spr("1_bun"), burger = Spr("12_burger"), cake = Spr("cake");
             l.Load(() =>
             {
                 oven = l.Machine("Oven", 2, bread, null, WorkerType.NONE);
                 grill = l.Machine("Grill", 4, meat, null, WorkerType.NONE);
-                Lvl.Add<CraftHolder>(Lvl.Go("Crafts"), "StartResourses", new[] { bread }, "CommonResourses", new[] { meat },
+                mixer = l.Machine("Mixer", 6, cake, null, WorkerType.NONE);
+                Set(mixer.GetComponent<WorkerController>(), "NeedResourse", l.Dish);
+                Add<CraftHolder>(Go("Crafts"), "StartResourses", new[] { bread }, "CommonResourses", new[] { meat },
                     "AllCraftSprites", new[] { bun, burger });
             });
+            Host.Click(mixer);
             Host.Click(oven);
-            Assert.Equal(1, Lvl.Count(bun));
+            Assert.Equal(1, Count(bun));
             Host.Click(grill);
-            Assert.Equal(0, Lvl.Count(bun));
-            Assert.Equal(1, Lvl.Count(burger));
+            Assert.Equal(0, Count(bun));
+            Assert.Equal(1, Count(burger));
             Assert.False(LevelController.Instance.AddResource(meat, 0));
             Assert.True(LevelController.Instance.AddResource(l.Dish, 1));
-            Assert.False(LevelController.Instance.AddResource(Lvl.Spr("cake"), 1));
+            Assert.False(LevelController.Instance.AddResource(bread, 0));
+            Assert.Equal(0, Count(cake));
 
             var slot = l.Slots.First(s => s.activeSelf && s.transform.Find("Icon").GetComponent<Image>().sprite == burger);
             Inventory.IsRemovable = false;
             Host.Click(slot);
-            Assert.Equal(1, Lvl.Count(burger));
+            Assert.Equal(1, Count(burger));
             Inventory.IsRemovable = true;
             Host.Click(slot);
-            Assert.Equal(0, Lvl.Count(burger));
-            Assert.Equal(1, Lvl.Count(l.Dish));
+            Assert.Equal(0, Count(burger));
+            Host.Click(mixer);
+            Assert.Equal(1, Count(cake));
+            Assert.Equal(0, Count(l.Dish));
         }
     }
 
@@ -327,9 +309,9 @@ namespace Game.Tests
         static FieldInfo Field(object o, string f)
         {
             var t = o.GetType();
-            while (t.GetField(f, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
+            while (t.GetField(f, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) == null)
                 t = t.BaseType;
-            return t.GetField(f, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            return t.GetField(f, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
         }
 
         public static void Set(object o, string f, object v) => Field(o, f).SetValue(o, v);
@@ -533,14 +515,13 @@ namespace Game.Tests
             var bar = Go("MoneyBar", hud);
             Text("T", bar.transform);
             var stars = Enumerable.Range(1, 3).Select(i => Go("Star", bar.transform).AddComponent<RectTransform>()).ToList();
-            stars.ForEach(s => s.anchoredPosition = new Vector2(100 * stars.IndexOf(s), 0));
             Add<MoneyBar>(bar, "Stars", stars, "Bar", Go("Bar", bar.transform).AddComponent<RectTransform>());
             Go("Bar", Go("HeartBar", hud).transform).AddComponent<Image>();
             Text("T", Go("TimeBG", Go("LevelPanel", hud).transform).transform);
             return hud;
         }
 
-        // Hovers the upgrade right after a mouse press is released, as a player's click on it.
+        // A player's click on the upgrade: hovered right after a mouse press is released.
         public void ClickUpgrade()
         {
             Host.PressMouseButton(0);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -50,8 +51,6 @@ namespace Game.Tests
             PellaNoSdk.setLogLevel(LogLevel.kLogLevelInfo);
             Vending.restorePurchases();
             Assert.Equal(count, messages.Count);
-            PellaNoSdk.setLogLevel();
-            GC.KeepAlive(listener);
 
             Assert.Equal("Target is not reachable", PellaNoSdk.toHumanReadable(ErrorCode.kTargetNotReachable));
             Assert.Equal("4.1.0", PellaNoSdk.GetVersionString());
@@ -186,7 +185,7 @@ namespace Game.Tests
             }
 
             // Leaving a locked level: no interstitial fills, the next scene loads all the same.
-            Store.StartLevel(15);
+            GameController.CurrentLevelNumber = 15;
             var levelObject = new GameObject("Level");
             levelObject.SetActive(false);
             levelObject.AddComponent<LevelController>().MoveToNextScene();
@@ -250,7 +249,7 @@ namespace Game.Tests
             Store.Start();
             foreach (var (number, type) in new[] { (5, "regular"), (65, "challenge"), (105, "bonus") })
             {
-                Store.StartLevel(number);
+                GameController.CurrentLevelNumber = number;
                 GhController.LevelEventsIntreface.OnLevelStartEvent();
                 GhController.LevelEventsIntreface.OnEndLevelEvent(true, 3, 250);
                 Assert.Contains(World.Log, l => l.Contains($"AppsFlyer.sendEvent: level_started {{episode={GameController.GetSettingIndex(number)}, level={number}, level_type={type}}}"));
@@ -331,11 +330,6 @@ namespace Game.Tests
 
             public static string Info(string key) => "Log: Info: " + TextReplaceController.GetTextByKey(key);
 
-            public static void StartLevel(int number)
-            {
-                GameController.CurrentLevelNumber = number;
-            }
-
             public static GameObject Button(GameObject parent, string name, Action onClick)
             {
                 var go = new GameObject(name);
@@ -410,27 +404,20 @@ namespace Game.Tests
 
             void Serve()
             {
-                const string page = "<!doctype html><html itemscope itemtype=\"http://schema.org/WebPage\"><head><title>Home</title></head></html>";
+                const string page = "<!doctype html><html itemscope itemtype=\"http://schema.org/WebPage\"></html>";
                 try
                 {
                     while (true)
                     {
                         using (var client = _listener.AcceptTcpClient())
-                        using (var stream = client.GetStream())
+                        using (var reader = new StreamReader(client.GetStream(), Encoding.ASCII))
                         {
-                            var request = new StringBuilder();
-                            var buffer = new byte[4096];
-                            while (!request.ToString().Contains("\r\n\r\n"))
+                            lock (Requests) Requests.Add(reader.ReadLine());
+                            while (!string.IsNullOrEmpty(reader.ReadLine()))
                             {
-                                int n = stream.Read(buffer, 0, buffer.Length);
-                                if (n == 0) break;
-                                request.Append(Encoding.ASCII.GetString(buffer, 0, n));
                             }
-                            lock (Requests) Requests.Add(request.ToString().Split('\r')[0]);
-                            var body = Encoding.UTF8.GetBytes(page);
-                            var head = Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Type: text/html\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n");
-                            stream.Write(head, 0, head.Length);
-                            stream.Write(body, 0, body.Length);
+                            client.GetStream().Write(Encoding.ASCII.GetBytes(
+                                $"HTTP/1.1 200 OK\r\nContent-Length: {page.Length}\r\nConnection: close\r\n\r\n{page}"));
                         }
                     }
                 }

@@ -25,14 +25,16 @@ namespace Game.Tests
         public static readonly List<string> Log = new List<string>();
 
         /// <summary>
-        /// A clean world; with start, the managers come up as the player's start runs them.
+        /// A clean world (a release build unless debugBuild); with start, the managers come up as
+        /// the player's start runs them.
         /// </summary>
-        public static string Start(bool start = true, string platform = "Android")
+        public static string Start(bool start = true, string platform = "Android", bool debugBuild = false)
         {
             Environment.SetEnvironmentVariable("GAME_PLATFORM", platform);
             string dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dataPath);
             Host.Reset(dataPath);
+            Host.DebugBuild = debugBuild;
             ResetStatics();
             Log.Clear();
             Application.logMessageReceived += (condition, stackTrace, type) => Log.Add(type + ": " + condition);
