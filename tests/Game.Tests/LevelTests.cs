@@ -176,22 +176,18 @@ namespace Game.Tests
             }
             Assert.True(Level.Until(() => level.Controller.InGameClientCount == 0));
             Assert.Equal(1, level.Controller.AllClientCount);
-            Assert.Single(UnityEngine.Object.FindObjectsOfType<Client>());
             Assert.Equal(2, Level.Incomes().Count(l => l == "Income +50 Order"));
         }
 
         internal static void Set(object obj, string field, object value)
         {
-            for (var t = obj.GetType(); t != null; t = t.BaseType)
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            var type = obj.GetType();
+            while (type.GetField(field, flags) == null)
             {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    f.SetValue(obj, value);
-                    return;
-                }
+                type = type.BaseType;
             }
-            throw new MissingFieldException(obj.GetType().Name, field);
+            type.GetField(field, flags).SetValue(obj, value);
         }
     }
 

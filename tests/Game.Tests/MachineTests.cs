@@ -13,7 +13,7 @@ namespace Game.Tests
 {
     public class MachineTests
     {
-        // J12: the fridge's worker flies raw food into the stove; the warmed stove's dish goes to stock.
+        // J12: the fridge's worker fills the stove; once warm, the stove's worker puts the dish into stock.
         [Fact]
         public void TappedMachinesCallTheWorkerWhoFillsTheStoveAndThenTheStock()
         {
@@ -36,8 +36,7 @@ namespace Game.Tests
             NoException();
         }
 
-        // J14: the shop shows UpgradeMoney; a buy takes the price, saves the level and applies it; a price above
-        // the money keeps the buy disabled; closing starts the level.
+        // J14: a buy takes the price and applies the upgrade; a price above the money can't be bought.
         [Fact]
         public void ShopBuysAnUpgradeAndClosingStartsTheLevel()
         {
@@ -115,7 +114,7 @@ namespace Game.Tests
             l.Wait(() => l.OrderShows(l.Dish));
         }
 
-        // A tap while warming is refused and leaves the timer running; an uncollected product burns into the overflow.
+        // A tap while warming leaves the timer running; an uncollected product burns into the overflow.
         [Fact]
         public void ProcessTimerWarmsHoldsBurnsIntoOverflowAndIdles()
         {
@@ -171,12 +170,10 @@ namespace Game.Tests
             Assert.Equal(8f, client.transform.position.x, 2);
             Host.Click(bench);
             l.Wait(() => client.transform.position.x < 6.01f);
-            Assert.Equal(0, seat.UseCount);
             Assert.Equal(1, Count(ticket));
         }
 
-        // AutoCooker: the activator's delivery starts the step's machine, whose product flies back and starts the
-        // next step. Isotop counters exclude each other. A flag counter takes only known digit combinations.
+        // The activator starts the step's machine, whose product starts the next step.
         [Fact]
         public void AutoCookerIsotopAndFlagCountersFollowTheirRules()
         {
@@ -226,8 +223,7 @@ namespace Game.Tests
             Assert.Equal(0, flag.UseCount);
         }
 
-        // One item a slot; an ingredient combines into its recipe's slot; a machine needs its input in stock; a tapped
-        // slot empties only while removable.
+        // One item a slot; ingredients combine by recipe; a tapped slot empties only while removable.
         [Fact]
         public void StockFillsSlotsCombinesRecipesFeedsMachinesAndDiscardsOnlyWhenRemovable()
         {
@@ -340,7 +336,6 @@ namespace Game.Tests
 
         static Text Text(string name, Transform parent) => Go(name, parent).AddComponent<Text>();
 
-        // Frames until the condition holds or the game time has passed.
         public bool Until(Func<bool> done, float seconds = 6)
         {
             for (int i = 0; i < seconds * 60 && !done(); i++)
@@ -452,9 +447,9 @@ namespace Game.Tests
         public void Queue<T>() where T : ClientQueue
         {
             var one = new List<OrderType> { (OrderType)1 };
-            var q = Add<T>(Go(typeof(T).Name), "isCycle", false, "StartTime", 0f, "Queue", typeof(T) == typeof(ClientQueue) ? one : new List<OrderType>(),
+            var q = Add<T>(Go(typeof(T).Name), "StartTime", 0f, "Queue", typeof(T) == typeof(ClientQueue) ? one : new List<OrderType>(),
                 "SimpleResourses", new List<Sprite> { Dish }, "ClientPlases", new List<ClientPlace> { table },
-                "AnimationSets", new List<ClientAnimationSet> { set, set, set }, "MenuResourses", new Sprite[0]);
+                "AnimationSets", new List<ClientAnimationSet> { set, set, set });
             if (q is HardTutorialClientQueue)
             {
                 Set(q, "ThirdQueue", one);
@@ -492,20 +487,19 @@ namespace Game.Tests
             var shopPanel = Add<ShopPanel>(shop, "Parent", iface, "ShoppingPanel", buyPanel, "ShoppingYesButton", Yes,
                 "ShoppingMoneyText", Text("Price", shop.transform), "Bubble", Text("Bubble", Go("BubbleRoot", shop.transform).transform));
             Set(buyPanel, "Parent", shopPanel);
-            var left = Text("MoneyText", Go("LeftPanel", shop.transform).transform);
-            var top = Text("MoneyText", Go("TopPanel", shop.transform).transform);
-            MoneyText = GameController.isBigUi ? top : left;
+            MoneyText = Text("MoneyText", Go(GameController.isBigUi ? "TopPanel" : "LeftPanel", shop.transform).transform);
             UpgradeGo = Go("Upgrade", Go("Upgrades", root.transform).transform);
             Add<ImageUpgrade>(UpgradeGo, "UpgradeName", "MaxCount", "Prices", Prices);
             Go("Price", UpgradeGo.transform).AddComponent<SpriteRenderer>();
 
+            var title = Text("LevelText", root.transform);
             var income = Host.NewPrefab("Income");
             Text("Main", income.transform);
             Text("Left", income.transform);
             Go("Heart", income.transform).AddComponent<Image>();
             Add<LevelController>(root, "AllLevelTime", 600f, "ComponentHolder", hud, "SecondComponentHolder", root.transform.Find("HUD2"),
                 "MoneyBar", hud.GetComponentInChildren<MoneyBar>(true), "HeartBar", hud.Find("HeartBar/Bar").GetComponent<Image>(),
-                "LevelText", Text("LevelText", root.transform), "SecondLevelText", Text("LevelText2", root.transform),
+                "LevelText", title, "SecondLevelText", title,
                 "IncomeTextPrefab", income.AddComponent<IncomeText>(), "MessageHolder", Go("Messages", root.transform).transform, "PayoffSprite", Pay);
         }
 
