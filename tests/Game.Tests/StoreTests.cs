@@ -389,7 +389,7 @@ namespace Game.Tests
         /// "Online": the HTTP proxy setting points at a listener on 127.0.0.1 that answers every
         /// request with a small web page. Restores the setting when disposed.
         /// </summary>
-        sealed class OnlineWeb : IDisposable
+        internal sealed class OnlineWeb : IDisposable
         {
             readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
             readonly IWebProxy _savedProxy = WebRequest.DefaultWebProxy;
