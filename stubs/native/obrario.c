@@ -171,8 +171,9 @@ static GlobalIdFn global_id_listener;
 static void* global_id_param;
 static int sdk_started;
 
-/* The SDK's id of this installation; the stand-in has no server to issue one, so it is fixed. */
-static const char* const global_id = "standin-global-id";
+/* The SDK's id of this installation: there is no server to issue one, so the stand-in makes a
+   random one when the SDK first starts. */
+static char global_id[33];
 
 static void sdk_log(int32_t level, const char* tag, const char* fmt, ...)
 {
@@ -230,6 +231,17 @@ static void start_sdk(void)
     if (!sdk_started)
     {
         sdk_started = 1;
+        if (global_id[0] == 0)
+        {
+            FILE* random = fopen("/dev/urandom", "rb");
+            unsigned char bytes[16] = { 0 };
+            fread(bytes, 1, sizeof bytes, random);
+            fclose(random);
+            for (int i = 0; i < 16; i++)
+            {
+                sprintf(global_id + 2 * i, "%02x", bytes[i]);
+            }
+        }
         send_global_id();
     }
 }
@@ -762,6 +774,7 @@ void standin_test_reset(void)
     logger = NULL;
     global_id_listener = NULL;
     global_id_param = NULL;
+    global_id[0] = 0;
     iap_handler = NULL;
     iap_param = NULL;
     promoted_handler = NULL;

@@ -37,7 +37,7 @@ namespace Game.Tests
 
             string globalId = null;
             PellaNoSdk.sdkInitialize(id => globalId = id);
-            Assert.Equal("standin-global-id", globalId);
+            Assert.Matches("^[0-9a-f]{32}$", globalId);
             Assert.Equal(new[] { "AppEventTracker: initialized", "Promotion: initialized", "Vending: initialized" },
                 messages.Where(m => m.EndsWith(": initialized")));
 
