@@ -20,7 +20,6 @@ namespace game
         private const string MenuSceneName = "MainMenuScene";
 
         private readonly int _mainThreadId = Thread.CurrentThread.ManagedThreadId;
-        private bool _isFullGameUnlocked;
         private volatile bool _isReloadQueued;
         private bool _isPaused;
         private float _timeScaleBeforePause = 1f;
@@ -44,17 +43,10 @@ namespace game
         }
 
         /// <summary>
-        /// Called on every free-level refresh while unlocked; logs the first time only.
-        /// GhController itself lifts the level limit.
+        /// GhController itself lifts the level limit; the game only notes it.
         /// </summary>
         public void OnFullGameUnlocked()
         {
-            if (_isFullGameUnlocked)
-            {
-                return;
-            }
-
-            _isFullGameUnlocked = true;
             Debug.Log("Full game unlocked");
         }
 
