@@ -34,9 +34,6 @@ namespace UnityEngine
 
         static Host() => NewWorld();
 
-        // E2's part of Host may implement this to clear its own state on Reset.
-        static partial void OnReset();
-
         private static void NewWorld()
         {
             s_ActiveScene = new SceneData("");
@@ -78,7 +75,6 @@ namespace UnityEngine
             AppSettings.Load(persistentDataPath);
             SceneManager.ClearHandlers();
             Application.ClearLogHandlers();
-            OnReset();
         }
 
         // Runs the static methods of asm marked [RuntimeInitializeOnLoadMethod] with this load type.

@@ -192,7 +192,7 @@ namespace Game.Tests
     }
 
     /// <summary>
-    /// The smallest level scene (notes/LEVEL.md section 4): waypoints W(0,1) A M B P(4,1), E(4,3) N S;
+    /// The smallest level scene: waypoints W(0,1) A M B P(4,1), E(4,3) N S;
     /// a HERO worker at W, a stove at M, a table at P seating one client who enters at E and sits at N.
     /// </summary>
     sealed class Level

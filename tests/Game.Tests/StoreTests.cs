@@ -247,17 +247,17 @@ namespace Game.Tests
         public void J27_AnalyticsCarryLevelTypesAndReachTheSdk()
         {
             Store.Start();
-            foreach (var (number, type) in new[] { (5, "regular"), (65, "challenge"), (105, "bonus") })
+            foreach (var (number, type, episode) in new[] { (5, "regular", 0), (65, "challenge", 4), (102, "bonus", 1) })
             {
                 GameController.CurrentLevelNumber = number;
                 GhController.LevelEventsIntreface.OnLevelStartEvent();
                 GhController.LevelEventsIntreface.OnEndLevelEvent(true, 3, 250);
-                Assert.Contains(World.Log, l => l.Contains($"AppsFlyer.sendEvent: level_started {{episode={GameController.GetSettingIndex(number)}, level={number}, level_type={type}}}"));
+                Assert.Contains(World.Log, l => l.Contains($"AppsFlyer.sendEvent: level_started {{episode={episode}, level={number}, level_type={type}}}"));
                 Assert.Contains(World.Log, l => l.Contains("AppsFlyer.sendEvent: level_played") && l.Contains($"level={number}, level_type={type}")
                     && l.Contains("has_event=" + (type != "bonus" ? "true" : "false")) && l.Contains("difficulty=" + ProfileManager.CurrentProfileDifficulty.ToString().ToLower()));
             }
             Assert.Contains("level_started chapter=0 number=5 type=0", Store.Events(full: true));
-            Assert.Contains("level_ended chapter=5 number=105 type=1 stars=3 heart=1", Store.Events(full: true));
+            Assert.Contains("level_ended chapter=1 number=102 type=1 stars=3 heart=1", Store.Events(full: true));
 
             GhController.EventHandler.OnAchievementUnlocked("ach_Setting_1");
             Assert.Contains("achievement_unlocked key=ach_Setting_1", Store.Events(full: true));

@@ -89,6 +89,11 @@ namespace game
 
         public static int GetSettingIndex(int levelNumber)
         {
+            // Levels above 60 belong to the setting of the standard level that GhController.IsLevelFree maps them to.
+            if (levelNumber > 100)
+                levelNumber = (levelNumber - 100) * 10 - 5;
+            else if (levelNumber > 60)
+                levelNumber = (levelNumber - 60) * 10;
             return Mathf.Clamp((levelNumber - 1) / 10, 0, 5);
         }
 
