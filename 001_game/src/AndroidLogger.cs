@@ -11,6 +11,8 @@ public class AndroidLogger : MonoBehaviour
     void OnEnable()
     {
         DontDestroyOnLoad(gameObject);
+        // The previous enable's file is closed before it is rotated.
+        logStreamWriter?.Close();
 
         string logFileName = Path.Combine(Application.persistentDataPath, "Log.txt");
         string oldlogFileName = Path.Combine(Application.persistentDataPath, "oldLog.txt");
@@ -26,6 +28,8 @@ public class AndroidLogger : MonoBehaviour
         // FileMode.Create truncates, so Log.txt only ever holds the current session.
         logStreamWriter = new StreamWriter(new FileStream(logFileName, FileMode.Create));
 
+        // Subscribed once, however often the component is enabled.
+        Application.logMessageReceived -= logCallback;
         Application.logMessageReceived += logCallback;
     }
 

@@ -45,4 +45,10 @@ public class BlureCameraPostFxRenderer : MonoBehaviour
         Graphics.Blit(targetTexture, tempTexture, HorisontalMaterial);
         Graphics.Blit(tempTexture, targetTexture, VerticalMaterial);
     }
+
+    void OnDestroy()
+    {
+        // The temporary texture is this object's own, so it is released with it.
+        Destroy(tempTexture);
+    }
 }

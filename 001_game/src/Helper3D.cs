@@ -69,7 +69,7 @@ public class Helper3D : MonoBehaviour
     {
         if (Input.GetKeyUp(KeyCode.LeftArrow) || Input.GetKeyUp(KeyCode.RightArrow))
         {
-            _lastDirection = NextDirection(Input.GetKey(KeyCode.LeftArrow), _lastDirection);
+            _lastDirection = NextDirection(Input.GetKeyUp(KeyCode.LeftArrow), _lastDirection);
 
             _models[_curentModel].SetFloat("DirectionX", _lastDirection.x);
             _models[_curentModel].SetFloat("DirectionY", _lastDirection.y);

@@ -16,6 +16,11 @@ namespace obrario
         private static LoggerListener _externalLoggerListener = null;
         private static GlobalIdListener _externalGlobalIdListener = null;
 
+        // The delegates handed to native code stay referenced here, so they are never collected
+        // while native code may still call them.
+        private static readonly LoggerListener _loggerListener = _internalLoggerListener;
+        private static readonly CGlobalIdListener _globalIdListener = _internalGlobalIdListener;
+
         public static int VersionMajor = 4;
         public static int VersionMinor = 1;
         public static int VersionPatch = 0;
@@ -81,7 +86,7 @@ namespace obrario
             // A null listener still sets the native level; the internal wrapper then returns true
             // for every message.
             _externalLoggerListener = listener;
-            PellaNoSdk_setLogLevel((int)logLevel, _internalLoggerListener);
+            PellaNoSdk_setLogLevel((int)logLevel, _loggerListener);
         }
 
         [DllImport(SdkLibrary.LibraryName)]
@@ -95,7 +100,7 @@ namespace obrario
         public static void setGlobalIdListener(GlobalIdListener listener)
         {
             _externalGlobalIdListener = listener;
-            PellaNoSdk_setGlobalIdListener(_internalGlobalIdListener, System.IntPtr.Zero);
+            PellaNoSdk_setGlobalIdListener(_globalIdListener, System.IntPtr.Zero);
         }
 
         public static void enableDebugMode()

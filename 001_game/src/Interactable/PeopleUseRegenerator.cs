@@ -22,10 +22,15 @@ namespace Interactable
         /// <summary>
         /// Needs child objects "ClientPositions", with at least two points, and "Client". The
         /// placeholder client is replaced by a SitClient helper, and a frame is waited so the
-        /// destroy takes effect.
+        /// destroy takes effect. A later cycle keeps that helper, since the placeholder is gone.
         /// </summary>
         protected override IEnumerator LiveCicle(int count)
         {
+            if (Helper != null)
+            {
+                yield return IsMove ? LiveMove(count) : LiveStand(count);
+                yield break;
+            }
             var pointPoses = transform.Find("ClientPositions");
             ClientStartPoint = game.CWaypoints.Instance.GetNearPoint(pointPoses.GetChild(0).position);
             var helperStartPoint = game.CWaypoints.Instance.GetNearPoint(pointPoses.GetChild(1).position);

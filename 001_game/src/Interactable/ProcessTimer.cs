@@ -133,7 +133,8 @@ namespace Interactable
             // When the ready time runs out, the product is lost, and one use goes to the overflow
             // object.
             _useCounter?.Decreas();
-            OverflowObject?.AddUseCount(1);
+            if (OverflowObject)
+                OverflowObject.AddUseCount(1);
 
             game.CSoundManager.StartSound(this, FireCookingAudioSource, FireCookingAudioClip);
 

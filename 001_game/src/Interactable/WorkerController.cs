@@ -135,12 +135,13 @@ namespace Interactable
             // only after Output.Activate succeeds.
             if (PreWorkTime > 0)
             {
+                // The output is checked before the resource is spent, so a failed check costs
+                // nothing.
+                if (ImageAnimator != null && !_output.Check())
+                    yield break;
                 ResourseSpend();
                 if (ImageAnimator != null)
                 {
-                    // When the output check fails here the resource has already been spent.
-                    if (!_output.Check())
-                        yield break;
                     // The clip plays at a rate that fits PreWorkTime: a 2 s clip with PreWorkTime
                     // 4 plays at 0.5.
                     ImageAnimator.PlayOnce(WorkClip.length / PreWorkTime);

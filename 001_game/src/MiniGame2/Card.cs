@@ -25,7 +25,7 @@ namespace MiniGame2
 
         Color Transparent = new Color(1, 1, 1, 0);
 
-        CardState State = CardState.Select;
+        internal CardState State = CardState.Select;
 
         private void Awake()
         {

@@ -186,7 +186,8 @@ namespace MiniGame2
         public void CheckTask(SitCritic critic)
         {
             var res = critic.GetRes();
-            TryTakeRes(_cards.FirstOrDefault((c) => c.GetType() == res), critic);
+            // A selected card, or one in a merge, stays with the player.
+            TryTakeRes(_cards.FirstOrDefault((c) => c.GetType() == res && c.State == CardState.No), critic);
         }
 
         public Sprite GetNewCardType()

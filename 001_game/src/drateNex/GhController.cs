@@ -407,8 +407,8 @@ namespace drateNex
                 yield break;
             }
 
-            // Losing level 60, the last normal level, also fires the pre-credits promotion.
-            if (LevelEnd.status == PromotionEvent.LevelStatus.Lose && LevelEnd.level.number == 60)
+            // Completing level 60, the last normal level, also fires the pre-credits promotion.
+            if (LevelEnd.status == PromotionEvent.LevelStatus.Win && LevelEnd.level.number == 60)
             {
                 Promotion.enforce(PromotionEvent.GameEndPreCredits());
             }
@@ -516,8 +516,9 @@ namespace drateNex
             }
 
             // On failure the pending reward is cleared first, so a later callback can't grant it;
-            // a no fill that may play without fill keeps it for the grant below.
-            if (result != AdResult.Success && !(result == AdResult.Unavailable && AdManager.canPlayWithNoFill()))
+            // NoConfig, and a no fill that may play without fill, keep it for the grant below.
+            if (result != AdResult.Success && result != AdResult.NoConfig
+                && !(result == AdResult.Unavailable && AdManager.canPlayWithNoFill()))
             {
                 _finalAction = EmptyAction;
             }

@@ -180,9 +180,9 @@ namespace game
 
         void ShowPanel(Award achiev)
         {
-            // Each pop-up waits a full showTime plus a small gap. Pop-ups started together all get
-            // the same wait, so they overlap.
-            lastStartTime = Time.unscaledTime + showTime + 0.05f;
+            // Each pop-up waits a full showTime plus a small gap after the one before it, so pop-ups
+            // started together show one after another.
+            lastStartTime = Mathf.Max(lastStartTime, Time.unscaledTime) + showTime + 0.05f;
             var waitTime = lastStartTime - Time.unscaledTime;
             StartCoroutine(MovePanel(achiev, waitTime));
         }
@@ -218,14 +218,13 @@ namespace game
             panel.anchoredPosition = maxVector;
             yield return new WaitForSecondsRealtime(timePart);
 
-            // The slide down uses fixedUnscaledDeltaTime, so it runs at fixed steps rather than
-            // with frame time.
+            // The slide down runs on real frame time, like the slide up.
             t = Time.unscaledDeltaTime;
             while (t < timePart)
             {
                 panel.anchoredPosition = Vector2.Lerp(maxVector, minVector, t / timePart);
                 yield return null;
-                t += Time.fixedUnscaledDeltaTime;
+                t += Time.unscaledDeltaTime;
             }
 
             panel.anchoredPosition = minVector;

@@ -39,7 +39,7 @@ namespace game
                                                        11, 12, 13, 14, 15, 16, 17, 18, 19, 20,
                                                        21, 22, 23, 24, 25, 26, 27, 28, 29, 30,
                                                        31, 32, 33, 34, 35, 36, 37, 38, 39, 40,
-                                                       41, 42, 43, 44
+                                                       41, 42, 43, 44, 45, 46, 47, 48, 49
                                                    };
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace game
         /// </summary>
         public int[] extraLevelActivators =
                                                 {
-                                                    0,101,101,102,103,104,105,106,107,108,109,110,111,112,113,114
+                                                    0,101,101,102,103,104,105,106,107,108,109,110,111,112,113,114,115,116,117
                                                 };
 
         /// <summary>
@@ -577,9 +577,14 @@ namespace game
 
         IEnumerator SwipeSence(float startTime, Vector2 startPosition)
         {
-            while (Input.GetTouch(0).phase != TouchPhase.Ended)
+            while (Input.GetTouch(0).phase != TouchPhase.Ended && Input.GetTouch(0).phase != TouchPhase.Canceled)
             {
                 yield return null;
+            }
+            // A touch that the system cancels is no swipe.
+            if (Input.GetTouch(0).phase == TouchPhase.Canceled)
+            {
+                yield break;
             }
             // Touches that last longer than a second are not swipes.
             if (Time.time - startTime > 1f)

@@ -172,8 +172,8 @@ namespace game
         {
             // Keeps the list sorted by weight so index 0 is always the cheapest open point. The
             // old entry is removed first so a point whose weight dropped is not queued twice.
-            int j = l.BinarySearch(item, new PointComparer());
             l.Remove(item);
+            int j = l.BinarySearch(item, new PointComparer());
             if (j < 0)
             {
                 l.Insert(~j, item);

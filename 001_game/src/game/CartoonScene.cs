@@ -119,7 +119,11 @@ namespace game
 		public void SkipCartoon()
 		{
 			// A skip reports the story as skipped and leaves for the stored scene directly,
-			// without going through any following cartoon.
+			// without going through any following cartoon. It shares ShowNextScene's guard, so
+			// the same release can't leave twice.
+			if (isNextSceneActive)
+				return;
+			isNextSceneActive = true;
 			SendEvent(true);
 			SceneManager.Instance.MoveToScene(NextScene, false);
 		}

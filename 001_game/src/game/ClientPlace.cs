@@ -198,7 +198,7 @@ namespace game
 
         void FreeClients()
         {
-            foreach (var v in _positionToSitClients.Values)
+            foreach (var v in _sitClients)
             {
                 v.Stop();
             }
@@ -282,7 +282,7 @@ namespace game
 
         protected void ClientNextAnimation()
         {
-            foreach (var v in _positionToSitClients.Values)
+            foreach (var v in _sitClients)
             {
                 v.Next();
             }

@@ -39,6 +39,7 @@ namespace game
         protected ClientQueue OverflowClientQueue;
       
         protected List<ClientPlace.State> ClientPlaceStatesOrder;
+        private bool isTryingOverflow;
 
         public void LevelStart()
         {
@@ -102,10 +103,16 @@ namespace game
             if (FreeClientPlase == null)
             {
                 // When every seat here is full, the overflow queue is tried instead. The
-                // self-check stops a queue that names itself from recursing forever.
-                return (OverflowClientQueue != null) &&
+                // self-check, and the flag for queues that name each other, stop it from
+                // recursing forever.
+                if (isTryingOverflow)
+                    return false;
+                isTryingOverflow = true;
+                bool started = (OverflowClientQueue != null) &&
                     (OverflowClientQueue != this) &&
                     (OverflowClientQueue.TryStartClientPlase());
+                isTryingOverflow = false;
+                return started;
             }
             else if (FreeClientPlase.GetClientCount() > AnimationSets.Max(s => s.GetFreeClientCount()))
             {

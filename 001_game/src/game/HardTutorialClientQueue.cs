@@ -126,7 +126,9 @@ namespace game
             Debug.Log(Simple);
             Sprite simple = Hard >= 0 ? SimpleResourses[Hard] : null;
             Sprite hard = Simple >= 0 ? HardResourses[Simple] : null;
-            // Throws when size is 0, that is when both indices are negative.
+            // Both indices negative give the empty array, which the caller replaces.
+            if (size == 0)
+                return result;
             result[0] = simple;
             if (simple == null)
             {

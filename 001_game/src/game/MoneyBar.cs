@@ -134,8 +134,8 @@ namespace game
 		{
 			float Star_width = RTB0.sizeDelta.x;
 
-			float delta01 = RTB0.anchoredPosition.x - RTB1.anchoredPosition.x;
-			float delta12 = RTB1.anchoredPosition.x - RTB2.anchoredPosition.x;
+			float delta01 = RTB1.anchoredPosition.x - RTB0.anchoredPosition.x;
+			float delta12 = RTB2.anchoredPosition.x - RTB1.anchoredPosition.x;
 
 			if (delta01 > Star_width * 1.5f)
 			{

@@ -64,6 +64,8 @@ namespace game
         private void ResetHomePoint()
         {
             homePoint = CWaypoints.Instance.GetNearPoint(transform.position);
+            if (homePoint == null)
+                return;
             SetCurrentPosition(homePoint);
             lastRoadPoint = homePoint;
             nextRoadPoint = homePoint;
@@ -105,8 +107,9 @@ namespace game
         private void StartCoroutineMove()
         {
             // Only one Move coroutine runs at a time; a new move cancels the previous one
-            // mid-segment.
+            // mid-segment, and walks the road unless RandomMove sets random mode again.
             StopCoroutineMove();
+            isRandomMove = false;
             lastMove = StartCoroutine(Move());
         }
 
@@ -132,6 +135,7 @@ namespace game
             if (this.activRoadProperty == "isPortal")
             {
               this.transform.position = target;
+              target = this.GetNextTarget();
             }
             else
             {

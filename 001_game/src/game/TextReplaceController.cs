@@ -250,8 +250,13 @@ namespace game
         {
             stringBuilder.Clear().Append(GetTextByKey(key));
 
+            // Each parameter takes the place of the first "#p" left.
             for (int i = 0; i < parameters.Length; i++)
-                stringBuilder.Replace("#p", parameters[i], 0, 1);
+            {
+                int index = stringBuilder.ToString().IndexOf("#p");
+                if (index >= 0)
+                    stringBuilder.Replace("#p", parameters[i], index, 2);
+            }
             return stringBuilder.ToString();
         }
 
@@ -331,8 +336,10 @@ namespace game
             {
                 titleName = GetTextByKey("TitleName");
             }
+            // Uses Windows API calls, so it runs only on Windows, where user32.dll exists.
+            if (Application.platform != RuntimePlatform.WindowsPlayer && Application.platform != RuntimePlatform.WindowsEditor)
+                return;
             string productName = Application.productName;
-            // Uses Windows API calls, so it works only where user32.dll exists.
             System.IntPtr windowPtr = FindWindow(null, productName);
             SetWindowTextW(windowPtr, titleName);
         }

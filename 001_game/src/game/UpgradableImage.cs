@@ -37,10 +37,11 @@ namespace game
 			if (spriteRenderer == null)
 				return;
 			int level = ProfileManager.GetProperty(UpgradeName);
-			// An out-of-range level is logged, but the index below still throws.
+			// An out-of-range level is logged and shows the last sprite.
 			if (level >= Sprites.Length)
 			{
 				Debug.LogError(string.Format("UpgradableImage {0} {1}", name, level));
+				level = Sprites.Length - 1;
 			}
 			spriteRenderer.sprite = Sprites[level];
 			if (spriteRenderer.drawMode != SpriteDrawMode.Simple)

@@ -125,7 +125,8 @@ namespace game
 
 		public void StopWorking(IWorkerInteraction obj)
 		{
-			if (!gameObject.activeSelf && obj != targets[0])
+			// Only the head of the queue, working for an active worker, releases it.
+			if (!gameObject.activeSelf || targets.Count == 0 || obj != targets[0])
 				return;
 
 			NextDirection(transform.position + Vector3.back);

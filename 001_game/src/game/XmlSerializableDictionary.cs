@@ -37,12 +37,19 @@ namespace game
 
         public void ReadXml(XmlReader reader)
         {
-            // An empty element has no end tag to consume, so nothing is read.
+            // An empty element, self-closing or with an end tag, is consumed whole, so the caller's
+            // reader continues after it.
             if (reader.IsEmptyElement)
+            {
+                reader.Read();
                 return;
+            }
             reader.Read();
             if (reader.NodeType == XmlNodeType.EndElement)
+            {
+                reader.ReadEndElement();
                 return;
+            }
             while (reader.NodeType != XmlNodeType.EndElement)
             {
                 // Temporary hack to solve the XmlNodeType.Text problem
