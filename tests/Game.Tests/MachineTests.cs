@@ -104,7 +104,10 @@ namespace Game.Tests
             {
                 l.Machine("Stove", 4, l.Dish);
                 l.Table();
-                l.Queue<HardTutorialClientQueue>();
+                // A scripted order of nothing shows the menu instead.
+                var q = l.Queue<HardTutorialClientQueue>();
+                Set(q, "ThirdQueue", new List<OrderType> { OrderType.None });
+                Set(q, "MenuResourses", new[] { l.Dish });
                 off = Go("Arrow");
                 off.AddComponent<TutorialOffDestroy>();
             });
@@ -171,6 +174,34 @@ namespace Game.Tests
             Host.Click(bench);
             l.Wait(() => client.transform.position.x < 6.01f);
             Assert.Equal(1, Count(ticket));
+        }
+
+        // A freed standing client is followed by the next prefab of the list, who is served and leaves too.
+        [Fact]
+        public void ManyPeopleRegeneratorSendsTheNextPrefabsClientAfterTheFirstIsFreed()
+        {
+            var l = new Lvl();
+            UseCounter seat = null;
+            var next = Host.NewPrefab("Client2").AddComponent<Client>();
+            Go("image", next.transform).AddComponent<Animator>();
+            l.Load(() =>
+            {
+                var bench = l.Machine("Bench", 4, Spr("ticket"));
+                seat = bench.AddComponent<UseCounter>();
+                Add<ManyPeopleUseRegenerator>(bench, "DeltaTime", 0.5f, "count", 1, "IsMove", false,
+                    "ClientPrefab", l.ClientPrefab.transform, "clientPrefabs", new List<Transform> { next.transform });
+                l.Positions(bench.transform);
+                Go("Client", bench.transform, 8, 3);
+            });
+            for (int i = 0; i < 2; i++)
+            {
+                l.Wait(() => seat.UseCount == 1);
+                Host.Click(seat.gameObject);
+                l.Wait(() => seat.UseCount == 0);
+            }
+            var client = UnityEngine.Object.FindObjectsOfType<Client>().Single(c => c.GetPrefab() == next);
+            l.Wait(client.IsTypeFree);
+            Assert.Equal(2, l.Slots.Count(s => s.activeSelf));
         }
 
         // The activator starts the step's machine, whose product starts the next step.
@@ -260,6 +291,30 @@ namespace Game.Tests
             Host.Click(mixer);
             Assert.Equal(1, Count(cake));
             Assert.Equal(0, Count(l.Dish));
+        }
+
+        // An animated machine whose target is full does no work and keeps the ingredient in stock.
+        [Fact]
+        public void AnimatedMachineRefusesWorkForAFullTargetWithoutSpendingItsIngredient()
+        {
+            var l = new Lvl();
+            var flour = Spr("flour");
+            GameObject mixer = null;
+            UseCounter stove = null;
+            l.Load(() =>
+            {
+                stove = l.Stove().GetComponent<UseCounter>();
+                mixer = l.Machine("Mixer", 2, Spr("dough"), stove, WorkerType.NONE);
+                var work = mixer.GetComponent<WorkerController>();
+                Set(work, "NeedResourse", flour);
+                Set(work, "PreWorkTime", 1f);
+                Set(work, "WorkClip", new AnimationClip { length = 1 });
+            });
+            Assert.True(LevelController.Instance.AddResource(flour, 1));
+            Assert.True(stove.AddUseCount(1));
+            Host.Click(mixer);
+            Host.Run(90);
+            Assert.Equal(1, Count(flour));
         }
     }
 
@@ -444,7 +499,7 @@ namespace Game.Tests
         }
 
         // One order of one dish at the table; a tutorial queue runs it as its third scripted client.
-        public void Queue<T>() where T : ClientQueue
+        public T Queue<T>() where T : ClientQueue
         {
             var one = new List<OrderType> { (OrderType)1 };
             var q = Add<T>(Go(typeof(T).Name), "StartTime", 0f, "Queue", typeof(T) == typeof(ClientQueue) ? one : new List<OrderType>(),
@@ -455,6 +510,7 @@ namespace Game.Tests
                 Set(q, "ThirdQueue", one);
                 Set(q, "photoOrder", new List<OrderType>());
             }
+            return q;
         }
 
         void Level()
