@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using game;
 using Interactable;
 using UnityEngine;
@@ -95,6 +96,9 @@ namespace Game.Tests
             Assert.Equal(new Vector2(1, 1), (Vector2)worker.transform.position);
             Assert.True(worker.GetCurrentStateInfo().IsName("Work"));
             Host.Click(level.Stove);
+            // Only the task at the head of the queue releases the worker.
+            worker.StopWorking(level.Table);
+            Assert.True(worker.GetCurrentStateInfo().IsName("Work"));
             Assert.Equal(1, level.Slots.Count(s => s.activeSelf));
             Host.Run(70);
             Assert.Equal(2, level.Slots.Count(s => s.activeSelf));
@@ -109,6 +113,52 @@ namespace Game.Tests
             Host.Run(50);
             Assert.InRange(worker.transform.position.x, 0.5f, 0.95f);
             Assert.True(Level.Until(() => (Vector2)worker.transform.position == new Vector2(1, 1), 20));
+        }
+
+        [Fact]
+        public async Task WorkerGoesHomeThroughAPortal()
+        {
+            World.Start();
+            var level = Level.Load<ClientQueue>(60, q => Set(q, "Queue", new List<OrderType>()));
+            CWaypoints.Instance.points[1].property = "isPortal";
+            Host.Frame();
+            Host.Click(level.Stove);
+            Assert.True(Level.Until(() => (Vector2)level.Worker.transform.position == new Vector2(1, 1)));
+            var home = Task.Run(() => Level.Until(() => (Vector2)level.Worker.transform.position == new Vector2(0, 1)));
+            Assert.Same(home, await Task.WhenAny(home, Task.Delay(5000)));
+            Assert.True(await home);
+            Assert.True(level.Worker.isArrived);
+        }
+
+        [Fact]
+        public void PersonTakesItsHomePointAFrameLaterWhenTheWaypointsAreStillEmpty()
+        {
+            World.Start();
+            var waypoints = new GameObject("Waypoints").AddComponent<Graph>().gameObject.AddComponent<CWaypoints>();
+            var person = new GameObject("Person");
+            new GameObject("image").transform.SetParent(person.transform);
+            var people = person.AddComponent<People>();
+            Host.Frame();
+            waypoints.points.Add(new Point(new Vector3(1, 2), 0, ""));
+            Host.Frame();
+            Assert.Same(waypoints.points[0], people.homePoint);
+        }
+
+        [Fact]
+        public void QueuesThatOverflowIntoEachOtherWaitForAFreeSeat()
+        {
+            World.Start();
+            var level = Level.Load<ClientQueue>(60, q =>
+            {
+                var other = new GameObject("Queue2").AddComponent<ClientQueue>();
+                Set(other, "DeltaTime", 0f);
+                Set(other, "OverflowClientQueue", q);
+                Set(q, "OverflowClientQueue", other);
+                Set(q, "Queue", new List<OrderType> { (OrderType)1, (OrderType)1 });
+            });
+            level.ServeOneClient();
+            level.ServeOneClient();
+            Assert.Equal(2, level.Controller.AllClientCount);
         }
 
         [Fact]
