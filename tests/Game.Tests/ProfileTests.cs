@@ -135,6 +135,7 @@ namespace Game.Tests
 
             World.Start(platform: "WindowsPlayer");
             Assert.Equal("Welcome, #p!", TextReplaceController.GetTextByKey("MainMenu_WelcomeTxt"));
+            Assert.Equal("Welcome, Anna!", TextReplaceController.GetTextWithParameters("MainMenu_WelcomeTxt", new[] { "Anna" }));
             Assert.Equal("Player", ProfileMenu.Load().Translated.text);
             Assert.DoesNotContain(World.Log, l => l.StartsWith("Exception"));
         }
