@@ -193,13 +193,14 @@ namespace Game.Tests
                 l.Positions(bench.transform);
                 Go("Client", bench.transform, 8, 3);
             });
-            for (int i = 0; i < 2; i++)
-            {
-                l.Wait(() => seat.UseCount == 1);
-                Host.Click(seat.gameObject);
-                l.Wait(() => seat.UseCount == 0);
-            }
+            l.Wait(() => seat.UseCount == 1);
+            Host.Click(seat.gameObject);
+            l.Wait(() => seat.UseCount == 0);
+            l.Wait(() => seat.UseCount == 1);
             var client = UnityEngine.Object.FindObjectsOfType<Client>().Single(c => c.GetPrefab() == next);
+            Assert.True(client.isArrived);
+            Host.Click(seat.gameObject);
+            l.Wait(() => seat.UseCount == 0);
             l.Wait(client.IsTypeFree);
             Assert.Equal(2, l.Slots.Count(s => s.activeSelf));
         }

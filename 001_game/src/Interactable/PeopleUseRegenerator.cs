@@ -96,6 +96,8 @@ namespace Interactable
         {
             Helper.Stop();
             ArrivedClient.MoveClientHome(ClientStartPoint);
+            // A next cycle waits for its own client.
+            ArrivedClient = null;
         }
 
         /// <summary>
