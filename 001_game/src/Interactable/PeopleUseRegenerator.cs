@@ -64,7 +64,6 @@ namespace Interactable
                 while (_useCounter.UseCount > 0)
                     yield return null;
                 FreeClient();
-                ArrivedClient = null;
             }
         }
 
