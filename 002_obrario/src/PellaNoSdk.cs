@@ -111,15 +111,13 @@ namespace obrario
         public static string GetVersionString()
         {
             // Leaves out the build number; GetVersionVerboseString includes it.
-            var ret = string.Format("{0}.{1}.{2}", VersionMajor, VersionMinor, VersionPatch);
-            return ret;
+            return string.Format("{0}.{1}.{2}", VersionMajor, VersionMinor, VersionPatch);
         }
 
         public static string GetVersionVerboseString()
         {
-            var ret = string.Format("PellaNo SDK v{0}.{1}.{2} (build {3})",
+            return string.Format("PellaNo SDK v{0}.{1}.{2} (build {3})",
                 VersionMajor, VersionMinor, VersionPatch, VersionBuild);
-            return ret;
         }
     }
 }
