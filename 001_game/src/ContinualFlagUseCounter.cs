@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 
-public class СontinualFlagUseCounter : Interactable.FlagUseCounter
+public class ContinualFlagUseCounter : Interactable.FlagUseCounter
 {
     /// <summary>
     /// исправляет костыль родителя
