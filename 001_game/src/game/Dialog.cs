@@ -119,7 +119,7 @@ namespace game
 
 			string name = TextReplaceController.GetTextByKey(speaker.GetName()+"_name");
 			// A line of "-" is skipped by recursing to the next line, without showing a replica; the
-			// recursion sets the time scale itself (mended: a last "-" line left the level paused).
+			// recursion sets the time scale itself, so a last "-" line does not leave the level paused.
 			if (text == "-")
 			{
 				ShowNextString();
