@@ -143,26 +143,26 @@ namespace game
         {
             playersNames = new List<string>();
 
-            string str;
+            string profileName;
             System.Text.StringBuilder wrongProfiles = new System.Text.StringBuilder();
             int countWrongProfiles = 0;
             // Keys are read as PlayerName0, PlayerName1, … until the first gap, so a name stored
             // after a missing index is never read.
             for (int i = 0; ProfileManager.HasKey(key + i); i++)
             {
-                str = ProfileManager.GetString(key + i, "");
-                if (ProfileManager.checkProfile(str) == READ_PROFILE_RESULT.SUCCESS)
+                profileName = ProfileManager.GetString(key + i, "");
+                if (ProfileManager.checkProfile(profileName) == READ_PROFILE_RESULT.SUCCESS)
                 {
-                    playersNames.Add(str);
+                    playersNames.Add(profileName);
                 }
                 else
                 {
                     countWrongProfiles++;
                     wrongProfiles.Append(", ");
-                    wrongProfiles.Append(str);
+                    wrongProfiles.Append(profileName);
                     // Profiles that fail the check are deleted and listed in one message; the
                     // later FillPlayersName renumbers the keys without them.
-                    ProfileManager.deleteProfile(str);
+                    ProfileManager.deleteProfile(profileName);
                 }
             }
             if (countWrongProfiles != 0)
@@ -248,7 +248,7 @@ namespace game
                 return;
 
             // Clicking an empty row selects the last profile; with no profiles this passes -1,
-            // which SetActiveIndex accepts as it only checks the upper bound.
+            // which SetActiveIndex does not stop, as it only checks the upper bound.
             if (index >= playersNames.Count)
                 index = playersNames.Count - 1;
 

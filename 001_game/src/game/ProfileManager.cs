@@ -57,7 +57,7 @@ namespace game
         public void showValues()
         {
             foreach (var pair in propertyDictionary)
-                Debug.Log((object) (": " + pair.Key + "   " + pair.Value));
+                Debug.Log(": " + pair.Key + "   " + pair.Value);
         }
 
         public void removeAllProperty()
@@ -93,9 +93,9 @@ namespace game
             else
             {
                 // A second Initialize on the singleton itself does nothing.
-                if (!(bool) ((Object) ProfileManager.Instance != (Object) this))
+                if (ProfileManager.Instance == this)
                     return;
-                Destroy((Object) this.gameObject);
+                Destroy(this.gameObject);
             }
         }
 
@@ -203,15 +203,15 @@ namespace game
         /// <summary>
         /// Star 0 of level 3 becomes "Star_0_Lvl_3".
         /// </summary>
-        private static string GetStarName(int index, int level) => string.Format("Star_{0}_Lvl_{1}", (object) index, (object) level);
+        private static string GetStarName(int index, int level) => string.Format("Star_{0}_Lvl_{1}", index, level);
 
         /// <summary>
         /// The difficulty name is appended, so each difficulty keeps its own progress: Star_0_Lvl_3
         /// at MEDIUM is stored as "Star_0_Lvl_3MEDIUM". The common variants skip the suffix.
         /// </summary>
-        public static int GetProperty(string name) => ProfileManager.Instance.current_profile.GetProperty(name + ((object) ProfileManager.Instance.current_profile.Difficulty).ToString());
+        public static int GetProperty(string name) => ProfileManager.Instance.current_profile.GetProperty(name + ProfileManager.Instance.current_profile.Difficulty.ToString());
     
-        public static void SetProperty(string name, int value) => ProfileManager.Instance.current_profile.SetProperty(name + ((object) ProfileManager.Instance.current_profile.Difficulty).ToString(), value);
+        public static void SetProperty(string name, int value) => ProfileManager.Instance.current_profile.SetProperty(name + ProfileManager.Instance.current_profile.Difficulty.ToString(), value);
 
         public static int GetCommonProperty(string name) => ProfileManager.Instance.current_profile.GetProperty(name);
 
@@ -219,7 +219,7 @@ namespace game
 
         public static void DeleteAllProperty()
         {
-            Debug.Log((object) ("All property in profile \"" + ProfileManager.Instance.current_profile.User_name + "\" has been deleted!!!"));
+            Debug.Log("All property in profile \"" + ProfileManager.Instance.current_profile.User_name + "\" has been deleted!!!");
             ProfileManager.Instance.current_profile.removeAllProperty();
         }
 
@@ -232,9 +232,9 @@ namespace game
         public static READ_PROFILE_RESULT loadProfile(string profile_name)
         {
             READ_PROFILE_RESULT outResult;
-            CUserProfile cuserProfile = XmlConfigHandler.LoadFromFile<CUserProfile>(profile_name, out outResult);
-            if (cuserProfile != null)
-                ProfileManager.Instance.current_profile = cuserProfile;
+            CUserProfile loadedProfile = XmlConfigHandler.LoadFromFile<CUserProfile>(profile_name, out outResult);
+            if (loadedProfile != null)
+                ProfileManager.Instance.current_profile = loadedProfile;
             return outResult;
         }
 
@@ -251,7 +251,7 @@ namespace game
             XmlConfigHandler.DeleteFile(name);
             // Deleting the current profile marks it unsavable, so quitting does not write the file
             // back.
-            if (!(ProfileManager.Instance.current_profile.User_name == name))
+            if (ProfileManager.Instance.current_profile.User_name != name)
                 return;
             ProfileManager.Instance.current_profile.IsUnsavable = true;
         }

@@ -33,7 +33,7 @@ namespace game
         /// <summary>
         /// IXmlSerializable expects null here.
         /// </summary>
-        public XmlSchema GetSchema() => (XmlSchema) null;
+        public XmlSchema GetSchema() => null;
 
         public void ReadXml(XmlReader reader)
         {
@@ -59,7 +59,7 @@ namespace game
                 }
 
                 reader.ReadStartElement("Item");
-                TKey index = (TKey) new XmlSerializer(typeof (TKey)).Deserialize(reader);
+                TKey key = (TKey) new XmlSerializer(typeof (TKey)).Deserialize(reader);
                 reader.ReadEndElement();
                 reader.ReadStartElement("VALUE");
                 Type valueType;
@@ -71,10 +71,10 @@ namespace game
                 {
                     throw new Exception("Kyllä cannot determine Type for serialized Value.  Consider using ValueType property to explicitly declare the Type.", ex);
                 }
-                TValue fromVa = (TValue) new XmlSerializer(valueType).Deserialize(reader);
+                TValue value = (TValue) new XmlSerializer(valueType).Deserialize(reader);
                 // Null values are skipped rather than added.
-                if (fromVa != null)
-                    this.Add(index, fromVa);
+                if (value != null)
+                    this.Add(key, value);
                 reader.ReadEndElement();
                 // Skips whitespace and comments, so the loop test sees the next Item or the
                 // closing tag.
@@ -97,13 +97,13 @@ namespace game
             }
             foreach (TKey key in this.Keys)
             {
-                TValue dictionary = this[key];
+                TValue value = this[key];
                 writer.WriteStartElement("Item");
                 // A null key or value is written as the string "{NULLSTRING}".
-                new XmlSerializer(typeof (TKey)).Serialize(writer, (object) key ?? (object) "{NULLSTRING}");
+                new XmlSerializer(typeof (TKey)).Serialize(writer, (object) key ?? "{NULLSTRING}");
                 writer.WriteEndElement();
                 writer.WriteStartElement("VALUE");
-                new XmlSerializer(type).Serialize(writer, (object) dictionary ?? (object) "{NULLSTRING}");
+                new XmlSerializer(type).Serialize(writer, (object) value ?? "{NULLSTRING}");
                 writer.WriteEndElement();
             }
         }
