@@ -126,7 +126,7 @@ namespace game
           this.StartMoving();
           // This one-frame wait lets RandomMove set isRandomMove before the first target is
           // picked.
-          yield return (object) null;
+          yield return null;
           Vector3 target = this.GetNextTarget();
           while (!this.isArrived)
           {
@@ -144,12 +144,12 @@ namespace game
               position.z = position.y * CommonIncludes.PlaneAngle;
               float magnitude = position.magnitude;
               // Zero-length segments get no wait and go straight to the next target.
-              if ((double) magnitude > 1.40129846E-45)
+              if (magnitude > float.Epsilon)
               {
                 // Distance 8 at Speed 4 and multiplier 1 takes 2 seconds.
                 float moveTime = magnitude / (this.Speed * this.speedMultyply);
                 // Yielding the enumerator runs the whole segment before the loop continues.
-                yield return (object) this.MoveDirectlyTo(target, moveTime);
+                yield return this.MoveDirectlyTo(target, moveTime);
               }
               target = this.GetNextTarget();
             }
@@ -342,10 +342,10 @@ namespace game
             var targetDirection = (Vector2) (targetPosition - road[road.Count - 1].position);
             targetDirection.Normalize();
             Debug.Log("Normal " + targetDirection);
-            var targetDirection90Right = new Vector2(-targetDirection.y, targetDirection.x);
+            var targetDirection90Left = new Vector2(-targetDirection.y, targetDirection.x);
             // offset.x runs along the direction rotated 90° counter-clockwise, offset.y along the
             // direction: direction (1,0) with offset (0.5,-0.2) gives (-0.2,0.5).
-            finalPointOffset = offset.x * targetDirection90Right + offset.y * targetDirection;
+            finalPointOffset = offset.x * targetDirection90Left + offset.y * targetDirection;
             Debug.Log("Offset " + finalPointOffset);
         }
 
@@ -414,13 +414,13 @@ namespace game
         {
         }
 
-        public void SetEffectByName(string _name, bool b)
+        public void SetEffectByName(string _name, bool isActive)
         {
           // Finds a child by name or path; a missing one is ignored.
-          Transform transform = this.transform.Find(_name);
-          if (!(bool) (Object) transform)
+          Transform child = this.transform.Find(_name);
+          if (!child)
             return;
-          transform.gameObject.SetActive(b);
+          child.gameObject.SetActive(isActive);
         }
 
         protected virtual void Arrived()

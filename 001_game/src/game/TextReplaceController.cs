@@ -6,7 +6,6 @@ using System.Xml.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using XD = System.Xml.Linq.Extensions;
 
 namespace game
 {
@@ -100,21 +99,20 @@ namespace game
 
         static string LoadDictionaryXml(string language)
         {
-            var scriptableObject = LoadDictionary(language);
-            return scriptableObject == null ? null : scriptableObject.text;
+            var textAsset = LoadDictionary(language);
+            return textAsset == null ? null : textAsset.text;
         }
 
         public static bool IsDictionaryExist(string language)
         {
-            var scriptableObject = LoadDictionary(language);
-            return scriptableObject != null;
+            var textAsset = LoadDictionary(language);
+            return textAsset != null;
         }
 
         static TextAsset LoadDictionary(string language)
         {
             var path = StringsDirectory + "/" + DictionaryPrefixName + language;
-            var scriptableObject = Resources.Load<TextAsset>(path);
-            return scriptableObject;
+            return Resources.Load<TextAsset>(path);
         }
 
         public static string GetLastOrDefaultLanguage()

@@ -92,23 +92,23 @@ namespace game
 		internal void MoveToCamera()
 		{
 
-			Transform transform = GetMainImage();
+			Transform mainImage = GetMainImage();
 			// Only moves objects sitting far back (z at most -500); MoveRevert undoes the
 			// 1000-unit shift.
-			if (transform.position.z > -500)
+			if (mainImage.position.z > -500)
 				return;
 
-			transform.position +=  Vector3.forward * 1000;
+			mainImage.position +=  Vector3.forward * 1000;
 
 		}
 
 		internal void MoveRevert()
 		{
-			Transform transform = GetMainImage();
-			if (transform.localPosition.z < 500)
+			Transform mainImage = GetMainImage();
+			if (mainImage.localPosition.z < 500)
 				return;
 
-			transform.position -= Vector3.forward * 1000;
+			mainImage.position -= Vector3.forward * 1000;
 
 		}
 	}

@@ -122,7 +122,7 @@ namespace game
         private void LoadSprites()
         {
             // The doubled slash after _resourcePath is accepted by file paths.
-            string path4X3 = _resourcePath + "/1440X1080/";
+            string path4X3 = _resourcePath + "/" + Folder4X3 + "/";
             try
             {
                 string[] files4X3 = Directory.GetFiles(path4X3);

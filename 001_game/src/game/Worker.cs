@@ -52,11 +52,11 @@ namespace game
 
 		public static void ShowAllWorkers()
 		{
-			foreach (var kv in Workers.Values)
+			foreach (var worker in Workers.Values)
 			{
-				kv.gameObject.SetActive(true);
-				kv.SetWorkAnimation("Idle");
-				HatsSetter[] hats = kv.GetComponentsInChildren<HatsSetter>();
+				worker.gameObject.SetActive(true);
+				worker.SetWorkAnimation("Idle");
+				HatsSetter[] hats = worker.GetComponentsInChildren<HatsSetter>();
 				foreach (var hat in hats)
 				{
 					hat.SetHat();
@@ -123,10 +123,10 @@ namespace game
 		}
 
 
-		public void StopWorking(IWorkerInteraction obj)
+		public void StopWorking(IWorkerInteraction target)
 		{
 			// Only the head of the queue, working for an active worker, releases it.
-			if (!gameObject.activeSelf || targets.Count == 0 || obj != targets[0])
+			if (!gameObject.activeSelf || targets.Count == 0 || target != targets[0])
 				return;
 
 			NextDirection(transform.position + Vector3.back);
@@ -227,9 +227,9 @@ namespace game
 
 		public static void SetSpeed(float speed)
 		{
-			foreach (var kv in Workers.Values)
+			foreach (var worker in Workers.Values)
 			{
-				kv.RunSpeed = speed;
+				worker.RunSpeed = speed;
 			}
 		}
 	}

@@ -2,9 +2,6 @@ using UnityEngine;
 
 namespace tools
 {
-    /// <summary>
-    /// Has no members in this file.
-    /// </summary>
     public class SpriteSwaper : MonoBehaviour
     {
     }
