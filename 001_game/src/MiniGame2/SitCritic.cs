@@ -36,7 +36,7 @@ namespace MiniGame2
         {
             _desk = desk;
             OrderPanel = GetComponentInChildren<ClientPlaceOrder>();
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < sitClients.Length; i++)
             {
                 var clientParent = this.transform.Find("Clients");
                 clientParent.gameObject.SetActive(true);
@@ -158,7 +158,6 @@ namespace MiniGame2
         {
             // An order type packs a scale (value / 8) and a kind (value % 8); kind 0, or no simple
             // dishes, picks a hard dish.
-            int scale = (int)orderType / 8;
             int type = (int)orderType % 8;
 
             if (SimpleResourses.Count <= 0)

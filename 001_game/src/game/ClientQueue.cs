@@ -70,7 +70,7 @@ namespace game
             yield return null;
 
             // With isCycle this is int.MaxValue, so spawning only stops when the level ends.
-            int Index = GetClientCount();
+            int clientsLeft = GetClientCount();
        
             SimpleResourses.RemoveAll(r => !LevelController.Instance.IsExistResourse(r));
             HardResourses.RemoveAll(r => !LevelController.Instance.IsExistResourse(r));
@@ -83,11 +83,11 @@ namespace game
                 yield return new WaitForSeconds(StartTime);
             // A client is counted only once a seat accepts it. A failed attempt retries after 2
             // seconds without using up the count.
-            while (Index > 0 && (!LevelController.Instance.IsEndLevel))
+            while (clientsLeft > 0 && (!LevelController.Instance.IsEndLevel))
             {
                 if (TryStartClientPlase())
                 {
-                    Index--;
+                    clientsLeft--;
                     yield return new WaitForSeconds(DeltaTime);
                 }
                 else
@@ -138,18 +138,17 @@ namespace game
         {
             // OrderType packs two counts. For example, value 19 gives 19/8 = 2 items from
             // HardResourses and 19%8 = 3 items from SimpleResourses, 5 sprites in all.
-            int Simple = (int)orderType / 8;
-            int Hard = ((int)orderType % 8);
-            // Note the crossed names: Hard counts simple sprites and Simple counts hard sprites,
-            // so each count is zeroed when the list it draws from is empty.
-            if (SimpleResourses.Count <= 0) Hard = 0;
-            if (HardResourses.Count <= 0) Simple = 0;
-            int size = Simple + Hard;
+            int hardCount = (int)orderType / 8;
+            int simpleCount = ((int)orderType % 8);
+            // Each count is zeroed when the list it draws from is empty.
+            if (SimpleResourses.Count <= 0) simpleCount = 0;
+            if (HardResourses.Count <= 0) hardCount = 0;
+            int size = hardCount + simpleCount;
             Sprite[] result = new Sprite[size];
             for (int i = 0; i < size; i++)
             {
-                // The first Hard slots come from SimpleResourses and the rest from HardResourses.
-                if (i < Hard)
+                // The first simpleCount slots come from SimpleResourses and the rest from HardResourses.
+                if (i < simpleCount)
                 {
                     result[i] = SimpleResourses[Random.Range(0, SimpleResourses.Count)];
                 }
@@ -183,9 +182,9 @@ namespace game
 
         /// <summary>
         /// An endless enumerator cycling through the queue. An order that produces no sprites
-        /// yields Exception instead. Throws if the queue is empty.
+        /// yields fallbackSprites instead. Throws if the queue is empty.
         /// </summary>
-        protected IEnumerator<Sprite[]> GetOrderEnumerator(List<OrderType> queue, Sprite[] Exception)
+        protected IEnumerator<Sprite[]> GetOrderEnumerator(List<OrderType> queue, Sprite[] fallbackSprites)
         {
             int index = 0;
             while (true)
@@ -197,7 +196,7 @@ namespace game
                 Sprite[] sprites = GetRandomOrder(queue[index]);
                 if (sprites.Length == 0)
                 {
-                    sprites = Exception;
+                    sprites = fallbackSprites;
                 }
                 yield return sprites;
                 index++;

@@ -22,11 +22,11 @@ namespace game
                 p.timeScaleMultiplyer = 0;
             var ClientPlaceStatesOrder = new List<ClientPlace.State>(50);
             ClientPlaceStatesOrder.Add(new ClientPlace.Occupied(-1));
-            IEnumerator<Sprite[]> ie = GetOrderEnumerator(Queue, MenuResourses);
+            IEnumerator<Sprite[]> orderEnumerator = GetOrderEnumerator(Queue, MenuResourses);
             for (int j = 0; j < Queue.Count; j++)
             {
                 ClientPlaceStatesOrder.Add(new ClientPlace.NotEndLevelReset());
-                ClientPlaceStatesOrder.Add(new ClientPlace.ShowOrderBox(ie, WorkerType.CLICK));
+                ClientPlaceStatesOrder.Add(new ClientPlace.ShowOrderBox(orderEnumerator, WorkerType.CLICK));
                 ClientPlaceStatesOrder.Add(new ClientPlace.PayoffBox(isBonus));
                 ClientPlaceStatesOrder.Add(new ClientPlace.Eat(-1));
             }

@@ -94,7 +94,7 @@ namespace game
             return ClientPlaceStatesOrder;
         }
 
-        protected IEnumerator<Sprite[]> GetOrderSimpleEnumerator(List<OrderType> queue, Sprite[] Exception)
+        protected IEnumerator<Sprite[]> GetOrderSimpleEnumerator(List<OrderType> queue, Sprite[] fallbackSprites)
         {
             int index = 0;
             while (true)
@@ -106,7 +106,7 @@ namespace game
                 Sprite[] sprites = GetSimpleOrder(queue[index]);
                 if (sprites.Length == 0)
                 {
-                    sprites = Exception;
+                    sprites = fallbackSprites;
                 }
                 yield return sprites;
                 index++;
@@ -118,14 +118,14 @@ namespace game
             // Unlike GetRandomOrder, each packed count is a 1-based index selecting one fixed
             // sprite. For example, 10 gives hard index 0 and simple index 1. A count of 0 means
             // none.
-            int Simple = (int)orderType / 8 - 1;
-            int Hard = ((int)orderType % 8) - 1;
-            int size = (Simple < 0 ? 0 : 1) + (Hard < 0 ? 0 : 1);
+            int hardIndex = (int)orderType / 8 - 1;
+            int simpleIndex = ((int)orderType % 8) - 1;
+            int size = (hardIndex < 0 ? 0 : 1) + (simpleIndex < 0 ? 0 : 1);
             Sprite[] result = new Sprite[size];
-            Debug.Log(Hard);
-            Debug.Log(Simple);
-            Sprite simple = Hard >= 0 ? SimpleResourses[Hard] : null;
-            Sprite hard = Simple >= 0 ? HardResourses[Simple] : null;
+            Debug.Log(simpleIndex);
+            Debug.Log(hardIndex);
+            Sprite simple = simpleIndex >= 0 ? SimpleResourses[simpleIndex] : null;
+            Sprite hard = hardIndex >= 0 ? HardResourses[hardIndex] : null;
             // Both indices negative give the empty array, which the caller replaces.
             if (size == 0)
                 return result;

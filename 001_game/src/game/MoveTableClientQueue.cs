@@ -18,8 +18,8 @@ namespace game
       states.Add(new ClientPlace.Reset(-1.0f));
       states.Add(new ClientPlace.AddAndWaitClient(AnimationSets));
       //moving state
-      var state1 = new ClientPlace.MoveToPlace(this.speed, this.offset);
-      states.Add(state1);
+      var moveState = new ClientPlace.MoveToPlace(this.speed, this.offset);
+      states.Add(moveState);
       //show order
       states.Add(new ClientPlace.ShowOrder(GetOrderEnumerator(Queue, this.MenuResourses), WorkerType.CLICK));
       //eating state
@@ -29,7 +29,7 @@ namespace game
       //waiting state
       states.Add(new ClientPlace.Eat(0.0f));
       // movement of the client out of the queue
-      states.Add(state1.GetReverseState());
+      states.Add(moveState.GetReverseState());
       //free state
       states.Add(new ClientPlace.Free());
       return states;
