@@ -48,11 +48,11 @@ public class LanguagePanelControl : MonoBehaviour
     /// Если метод вызывается
     /// тогда меняем весь текст и перезапускаем сцену
     /// </summary>
-    /// <param name="t"> параметр вызова, чтобы клоны не пытались загружать язык</param>
-    private void ApplyLanguage(bool t)
+    /// <param name="isOn"> параметр вызова, чтобы клоны не пытались загружать язык</param>
+    private void ApplyLanguage(bool isOn)
     {
         // In a group, the toggle being switched off also fires; only the one turned on acts.
-        if (!t)
+        if (!isOn)
         {
             return;
         }

@@ -212,7 +212,7 @@ namespace drateNex
         /// </summary>
         internal static void ReloadHM(bool isNeedReloadScene)
         {
-            var lastLevelNumber = FreeLevelMaxIndex;
+            var lastFreeLevelMaxIndex = FreeLevelMaxIndex;
             if (IsFullGameUnlocked)
             {
                 FreeLevelMaxIndex = SaveMaxInt;
@@ -234,7 +234,7 @@ namespace drateNex
                 }
             }
 
-            if (isNeedReloadScene && lastLevelNumber != FreeLevelMaxIndex)
+            if (isNeedReloadScene && lastFreeLevelMaxIndex != FreeLevelMaxIndex)
             {
                 Dispatcher.RunOnMainThread(new ActionContainer(() =>
                 {

@@ -19,11 +19,11 @@ namespace game
 			{
 				var currAward = Instantiate(AwardPrefab, transform);
 				currAward.ParentStart(award.Image);
-				var need = ProfileManager.GetProperty(award.Resource);
+				var collected = ProfileManager.GetProperty(award.Resource);
 				// A completed award gets an empty result string, which lights its icon. Otherwise
 				// the progress is shown, for example "3/10".
-				var tipResult = award.IsComplete(need) ? "" 
-													: TextReplaceController.GetTextWithParameter<string>("Collected", $"{need}/{award.NeedCount}");
+				var tipResult = award.IsComplete(collected) ? "" 
+													: TextReplaceController.GetTextWithParameter<string>("Collected", $"{collected}/{award.NeedCount}");
 				currAward.SetFullTipText(award.Text, tipResult);
 			}
 		}

@@ -164,15 +164,15 @@ namespace game
 
         void SetAllAchievments()
         {
-            foreach (var intPair in LevelAwards)
+            foreach (var levelAward in LevelAwards)
             {
                 // Zero totals are skipped, so a stored value is never overwritten with zero.
-                if (intPair.Value == 0)
+                if (levelAward.Value == 0)
                 {
                     continue;
                 }
 
-                ProfileManager.SetProperty(intPair.Key, intPair.Value);
+                ProfileManager.SetProperty(levelAward.Key, levelAward.Value);
             }
 
             ProfileManager.SaveProfile();

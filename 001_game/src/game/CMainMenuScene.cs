@@ -18,10 +18,9 @@ namespace game
 		{
             Transform mainMenuPanel = transform.Find("MainMenuPanel");
             Panel mainMenuPanelPanel = mainMenuPanel.GetComponent<Panel>();
-		    UnityAction newAction = new UnityAction(MoveToMenuScene);
 		    // Whenever the main menu panel's buttons become interactive again, the animators
 		    // return to the menu state.
-		    mainMenuPanelPanel.SetCustomButtonInteraction.AddListener(newAction);
+		    mainMenuPanelPanel.SetCustomButtonInteraction.AddListener(MoveToMenuScene);
 
 		    // Only animators on the scene's root objects are collected; animators on nested
 		    // objects are not driven by this menu.
@@ -57,9 +56,9 @@ namespace game
                 GhController.LevelEventsIntreface.PromotionMainMenuEnforce();
             }
 
-			foreach (var uis in FindObjectsOfType<UpgradableImage>())
+			foreach (var upgradableImage in FindObjectsOfType<UpgradableImage>())
 			{
-				uis.OffSprite();
+				upgradableImage.OffSprite();
 			}
 		}
 

@@ -120,13 +120,13 @@ namespace game
             for (int i = 1; i < starLimits.Length; i++)
             {
                 var starLimit = starLimits[i];
-                var obj = GameObject.Find("cartoon_" + i);
+                var cartoon = GameObject.Find("cartoon_" + i);
                 // A double negation uses Unity's overloaded bool conversion, so a destroyed object
                 // counts as missing.
-                if (!!obj)
+                if (!!cartoon)
                 {
-                    var value = ProfileManager.GetStar1(starLimit);
-                    obj.GetComponent<Button>().interactable = value;
+                    var unlocked = ProfileManager.GetStar1(starLimit);
+                    cartoon.GetComponent<Button>().interactable = unlocked;
                 }
             }
         }
@@ -134,8 +134,6 @@ namespace game
 
         private void Start()
         {
-            bool isCheats = GameController.isMapCheats;
-            bool isCollectors = GameController.isCollectorMode;
             SetCartoons();
 
             // The screen index is read from the grandparent's name, between the parentheses:
@@ -231,14 +229,13 @@ namespace game
                 BlackScreen.color = new Color(0, 0, 0, 1 - t * t);
                 yield return null;
             }
-            float timer = 0f;
             BlackScreen.color = new Color(0, 0, 0, 1);
             yield return null;
             SetLevelScreen(levelScreen);
             yield return null;
             // Fades out over the same time, with the alpha falling from 1 to 0 as t runs from 0 to
             // 1.
-            for (float t = timer; t < 1; t += Time.deltaTime / allTime * 2)
+            for (float t = 0f; t < 1; t += Time.deltaTime / allTime * 2)
             {
                 BlackScreen.color = new Color(0, 0, 0, 1 - t * t);
                 yield return null;
@@ -396,13 +393,13 @@ namespace game
         private int GetPreviousIndex(int i)
         {
 
-            int eq = i / 100;
+            int group = i / 100;
             i %= 100;
-            if (eq <= 0)
+            if (group <= 0)
             {
                 return standartLevelActivators[i];
             }
-            if (eq <= 1)
+            if (group <= 1)
             {
                 return extraLevelActivators[i];
             }

@@ -7,8 +7,8 @@ namespace game
 
         private void Start()
         {
-            // The whole panel is removed unless cheats are enabled, so Update never runs in normal
-            // play.
+            // The component removes itself unless cheats are enabled, so Update never runs in
+            // normal play.
             if (!GameController.isGamePlayCheats)
             {
                 Destroy(this);

@@ -23,7 +23,7 @@ namespace game
         {
             float deviceRatio = (float)Screen.width / (float)Screen.height;
             // Height in pixels needed to fit MinRect's width beside the UI strip, e.g. ratio 1.78,
-            // UIwidth 200, MaxRect.height 1200, MinRect.width 1600 gives ceil(1600 / 1.61) = 994.
+            // UIwidth 200, MaxRect.height 1200, MinRect.width 1600 gives ceil(1600 / 1.6133) = 992.
             float requireHeight = Mathf.Max(MinRect.height, Mathf.Ceil(MinRect.width / (deviceRatio - UIwidth / MaxRect.height)));
 
             // Jackal is the Lerp weight: 0 keeps the first value, 1 uses requireHeight.

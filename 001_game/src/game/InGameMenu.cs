@@ -10,18 +10,18 @@ namespace game
 	{
 		public void ShowSimplePanel(string scene_name)
 		{
-			Transform ss = transform.Find("simple_panel");
+			Transform simplePanel = transform.Find("simple_panel");
 
 
-			Text title = ss.Find("title").GetComponent<Text>();
+			Text title = simplePanel.Find("title").GetComponent<Text>();
 			title.text = TextReplaceController.GetTextByKey(scene_name + "_title");
 
-			Text header = ss.Find("PanelSmall").Find("Header").GetComponent<Text>();
+			Text header = simplePanel.Find("PanelSmall").Find("Header").GetComponent<Text>();
 			header.text = TextReplaceController.GetTextByKey(scene_name + "_header");
 
-			ss.GetComponent<Panel>().Open();
+			simplePanel.GetComponent<Panel>().Open();
 
-			var button = ss.Find("yes_button").GetComponent<Button>();
+			var button = simplePanel.Find("yes_button").GetComponent<Button>();
 			var btEvent = button.onClick;
 			// Old listeners are removed first, so the yes button goes only to the scene most
 			// recently shown.

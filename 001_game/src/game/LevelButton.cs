@@ -29,7 +29,7 @@ namespace game
             button.onClick.AddListener(() => ShowPanel(name, CartoonName));
 
             int done = 0;
-            int activeStarGameObject = 0;
+            int revealCount = 0;
             for (int j = 0; j < 4; j++)
             {
                 string propKey = string.Format("Star_{0}_Lvl_{1}_isShow", j, i);
@@ -46,7 +46,7 @@ namespace game
                     ProfileManager.SetProperty(propKey, 1);
                     var anim = activeGameObject.GetComponent<Animator>();
                     anim.enabled = true;
-                    anim.Play(string.Format("ApearAfter_{0}", activeStarGameObject++));
+                    anim.Play(string.Format("ApearAfter_{0}", revealCount++));
                 }
 
                 if (hasProgress && j < 3)

@@ -12,14 +12,14 @@ namespace game
         const int StarsCount = 3;
         const float FillSpeed = 2f;
 
-        public void Show(int[] level)
+        public void Show(int[] starPercents)
         {
             // The array has one spare slot beyond StarsCount; values are percentages from 0 to
             // 100, so 50 gives 0.5.
             float[] fill = new float[StarsCount + 1];
-            for(int i = 0; i < level.Length; i++)
+            for(int i = 0; i < starPercents.Length; i++)
             {
-                fill[i] = level[i] / 100f;
+                fill[i] = starPercents[i] / 100f;
             }
             Show(fill);
         }
