@@ -42,8 +42,8 @@ public class Helper3D : MonoBehaviour
             _modelsNames.Add(Heroes.GetChild(i).name);                
             _modelsPropertys.Add(new List<PropertyBlockHolder>(1));
             // Off holders are left out because they collect no renderers.
-            var images = model.GetComponentsInChildren<PropertyBlockHolder>(true).Where(h => !(h is PropertyBlockHolderOff));
-            _modelsPropertys[i].AddRange(images);
+            var holders = model.GetComponentsInChildren<PropertyBlockHolder>(true).Where(h => !(h is PropertyBlockHolderOff));
+            _modelsPropertys[i].AddRange(holders);
             _lastChecks.Add(new List<DateTime>(1));
             for (int h = 0; h < _modelsPropertys[i].Count; h++)
             {

@@ -37,6 +37,6 @@ public class StateDownUseCounterSwitcher : MonoBehaviour, Interactable.IObjectCo
     {
        // Editor reset fills the list with direct children in hierarchy order, inactive ones
        // included.
-       states = gameObject.GetComponentsInChildren<Transform>(true).Where(children => children.parent == transform).ToList();
+       states = gameObject.GetComponentsInChildren<Transform>(true).Where(child => child.parent == transform).ToList();
     }
 }

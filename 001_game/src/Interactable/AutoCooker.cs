@@ -86,8 +86,8 @@ namespace Interactable
                 UseCount += add;
                 if (UseCount == currentState.Activators.Length)
                 {
-                    foreach (var animator in currentState.Activators)
-                        animator.gameObject.SetActive(false);
+                    foreach (var activator in currentState.Activators)
+                        activator.gameObject.SetActive(false);
                     StartAnimation();
                 }
                 return true;

@@ -34,13 +34,13 @@ namespace MiniGame
             }
             // The shuffle gives each sprite index to two random cards, making pairs; an odd count
             // leaves the last card without a sprite.
-            var Enumerator = cards.OrderBy((c) => UnityEngine.Random.Range(0, 1f)).GetEnumerator();
+            var shuffledCards = cards.OrderBy((c) => UnityEngine.Random.Range(0, 1f)).GetEnumerator();
             for (int i = 0; i < CardCount / 2; i++)
             {
-                Enumerator.MoveNext();
-                Enumerator.Current.Instantiate(this, GetCardTypes(i));
-                Enumerator.MoveNext();
-                Enumerator.Current.Instantiate(this, GetCardTypes(i));
+                shuffledCards.MoveNext();
+                shuffledCards.Current.Instantiate(this, GetCardTypes(i));
+                shuffledCards.MoveNext();
+                shuffledCards.Current.Instantiate(this, GetCardTypes(i));
             }
             yield return null;
             GetComponent<GridLayoutGroup>().enabled = false;

@@ -100,12 +100,12 @@ namespace game
         /// </summary>
         public Point SpleetEdges(Point a, Point b, Vector3 newPointPlace)
         {
-            var aId = a.neighbours.FindIndex(x => x == b);
-            if (aId < 0)
+            var bIndex = a.neighbours.FindIndex(x => x == b);
+            if (bIndex < 0)
             {
                 return a;
             }
-            a.neighbours.RemoveAt(aId);
+            a.neighbours.RemoveAt(bIndex);
             b.neighbours.Remove(a);
             var newPoint = AddLeaf(a, newPointPlace);
             newPoint.neighbours.Add(b);
@@ -268,8 +268,7 @@ namespace game
         public Point GetRandomFreePoint()
         {
             // Picks any point, home points included; an empty points list makes the index fail.
-            List<Point> l = new List<Point>(points);
-            return l[Random.Range(0, l.Count)];
+            return points[Random.Range(0, points.Count)];
         }
     }
 }

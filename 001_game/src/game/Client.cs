@@ -125,7 +125,7 @@ namespace game
             StartCoroutine(base.Start());
             
             NextDirection(transform.position + Vector3.back);
-            // A tiny nonzero speed seems to stand for standing still.
+            // A tiny nonzero speed stands for standing still.
             Speed = 1e-7f;
             enabled = true;
         }
@@ -181,15 +181,15 @@ namespace game
         public override void NextDirection(Vector3 nextPosition)
         {
             var direction = nextPosition-transform.position;
-            Vector2 sPosition = Vector2.zero;
+            Vector2 facing = Vector2.zero;
             // Snaps the facing to one of four directions along the larger axis; a tie picks the y
             // axis.
             if (Mathf.Abs(direction.x) > Mathf.Abs(direction.y))
-                sPosition.x = Mathf.Sign(direction.x);
+                facing.x = Mathf.Sign(direction.x);
             else
-                sPosition.y = Mathf.Sign(direction.y);
-            StateMachine.SetFloat(floatDirectionX, sPosition.x);
-            StateMachine.SetFloat(floatDirectionY, sPosition.y);
+                facing.y = Mathf.Sign(direction.y);
+            StateMachine.SetFloat(floatDirectionX, facing.x);
+            StateMachine.SetFloat(floatDirectionY, facing.y);
         }
 
         internal RuntimeAnimatorController GetAnimatorController()

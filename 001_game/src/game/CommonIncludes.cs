@@ -91,7 +91,7 @@ namespace game
         }
         private static float Angle(Vector2 from, Vector2 to)
         {
-            float denominator = (float)Mathf.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+            float denominator = Mathf.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
             // Near-zero vectors return 0 instead of dividing by zero.
             if (denominator < kEpsilonNormalSqrt)
                 return 0F;

@@ -7,7 +7,7 @@ namespace game
     {
         internal void SetHat()
         {
-            int i = 1;
+            int hatLayer = 1;
             string[] hats = new string[]
             {
                 "default_hat",
@@ -22,7 +22,7 @@ namespace game
             // Levels up to 5 always show "no_hat". Later levels index the list by setting, which
             // must be below 7.
             int selectedHat = (GameController.CurrentLevelNumber <= 5) ? 6 : GameController.CurrentSettingIndex;
-            animator.Play(hats[selectedHat], i);
+            animator.Play(hats[selectedHat], hatLayer);
             // One-shot setter: the component removes itself once the hat is applied.
             GameObject.Destroy(this);
         }

@@ -33,16 +33,16 @@ namespace game
             foreach (CraftHolder h in holders)
             {
                 List<Sprite[]> triplets = h.GetAllCraftsTriplets();
-                foreach (Sprite[] ss in triplets)
+                foreach (Sprite[] triplet in triplets)
                 {
                     // Add throws on a duplicate (first, second) pair, so two holders must not
                     // define the same recipe.
-                    Crafts.Add(new SpritePairs(ss[0], ss[1]), ss[2]);
+                    Crafts.Add(new SpritePairs(triplet[0], triplet[1]), triplet[2]);
                     // Second-slot ingredients are recorded so adding them triggers a craft instead
                     // of taking a new slot.
-                    if (!AditionalSprites.ContainsKey(ss[1]))
+                    if (!AditionalSprites.ContainsKey(triplet[1]))
                     {
-                        AditionalSprites.Add(ss[1], ss[1]);
+                        AditionalSprites.Add(triplet[1], triplet[1]);
                     }
                 }
             }

@@ -27,7 +27,7 @@ namespace game
       this.count_text = this.base_image.GetComponentInChildren<Text>();
       this.count = 0;
       this.MaxImageSize = maxImageSize;
-      this.setIconSprite((Sprite) null);
+      this.setIconSprite(null);
       this.base_image.SetActive(false);
     }
 
@@ -40,7 +40,7 @@ namespace game
       {
         this.count = 0;
         this.base_image.SetActive(false);
-        this.setIconSprite((Sprite) null);
+        this.setIconSprite(null);
         this.base_image.transform.SetAsLastSibling();
       }
       else
@@ -52,7 +52,7 @@ namespace game
       }
     }
 
-    public Sprite getIconSprite() => (Object) this.icon_image.sprite == (Object) null ? (Sprite) null : this.icon_image.sprite;
+    public Sprite getIconSprite() => this.icon_image.sprite == null ? null : this.icon_image.sprite;
 
     public void setIconSprite(Sprite _sprite)
     {
@@ -62,6 +62,6 @@ namespace game
       this.icon_image.rectTransform.sizeDelta = Vector2.Min(this.icon_image.rectTransform.sizeDelta, this.MaxImageSize);
     }
 
-    public Vector2 getPosition() => (Vector2) this.base_image.transform.position;
+    public Vector2 getPosition() => this.base_image.transform.position;
   }
 }

@@ -297,17 +297,17 @@ namespace game
                 yield return null;
             }
 
-            var objs = new List<FlagUseCounter>();
+            var startedCounters = new List<FlagUseCounter>();
 
 
             // First pass asks each counter to start; only those returning true get the second
             // LevelStart(false) call.
             foreach (var item in FindObjectsOfType<FlagUseCounter>())
                 if (item.LevelStart(true))
-                    objs.Add(item);
+                    startedCounters.Add(item);
 
 
-            objs.ForEach(f => f.LevelStart(false));
+            startedCounters.ForEach(f => f.LevelStart(false));
 
             GetComponentInChildren<Inventory>().LevelStart();
 
@@ -319,10 +319,10 @@ namespace game
                 // queues start.
                 Inventory.IsRemovable = false;
                 var tutorials = FindObjectsOfType<HardTutorialClientQueue>();
-                foreach (var query in tutorials)
+                foreach (var tutorialQueue in tutorials)
                 {
-                    query.LevelStart();
-                    int count = query.GetClientsCount();
+                    tutorialQueue.LevelStart();
+                    int count = tutorialQueue.GetClientsCount();
                     for (int i = 0; i < count; ++i)
                     {
                         while (InGameClientCount < 1)
@@ -338,9 +338,9 @@ namespace game
             }
             Inventory.IsRemovable = true;
             var clientQueues = FindObjectsOfType<ClientQueue>();
-            foreach (var query in clientQueues)
+            foreach (var clientQueue in clientQueues)
             {
-                query.LevelStart();
+                clientQueue.LevelStart();
             }
           
 
@@ -380,12 +380,12 @@ namespace game
         public void StartUpgrade()
         {
             GameObject[] objects = gameObject.scene.GetRootGameObjects();
-            foreach (var query in objects)
+            foreach (var rootObject in objects)
             {
-                var upgradableComponents = query.GetComponentsInChildren<IUpgradable>();
-                foreach (var q in upgradableComponents)
+                var upgradableComponents = rootObject.GetComponentsInChildren<IUpgradable>();
+                foreach (var upgradable in upgradableComponents)
                 {
-                    q.Upgrade();
+                    upgradable.Upgrade();
                 }
             }
         }

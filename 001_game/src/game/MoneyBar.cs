@@ -69,8 +69,8 @@ namespace game
 			{
 				// Percent of the way from the previous star to this one, clamped to 0..100. E.g.
 				// 800 money with stars 700/900: second star gives (800-700)*100/200 = 50.
-				var b = (MoneyCount - prev) * max / (Mathf.FloorToInt(StarLevels[i]) - prev);
-				values[i] = Mathf.Clamp(b, 0, max);
+				var percent = (MoneyCount - prev) * max / (Mathf.FloorToInt(StarLevels[i]) - prev);
+				values[i] = Mathf.Clamp(percent, 0, max);
 				prev = Mathf.FloorToInt(StarLevels[i]);
 			}
 			return values;
