@@ -147,7 +147,8 @@ namespace game
             Sprite[] result = new Sprite[size];
             for (int i = 0; i < size; i++)
             {
-                // The first simpleCount slots come from SimpleResourses and the rest from HardResourses.
+                // The first simpleCount slots come from SimpleResourses and the rest from
+                // HardResourses.
                 if (i < simpleCount)
                 {
                     result[i] = SimpleResourses[Random.Range(0, SimpleResourses.Count)];
